@@ -143,10 +143,10 @@ namespace EMML.Tests
 		public void BasicConfigSentChangesTheUnit()
 		{
 			Download();
-			_unit.BasicConfig = new BasicConfigData { PT = 2, CT1 = 7, CT2 = 9, Puls = 0x13 };
+			_unit.BasicConfig = new BasicConfigData { PT = 2, CT1 = 3, CT2 = 9, Puls = 0x13 };
 			byte[] basic = Unit['1'];
-			Assert.Equal(new byte[] { 2, 7, 9, 0x13 }, new[] { basic[12], basic[13], basic[14], basic[15] });
-			Assert.Equal(7, _unit.BasicConfig.CT1);
+			Assert.Equal(new byte[] { 2, 3, 9, 0x13 }, new[] { basic[12], basic[13], basic[14], basic[15] });
+			Assert.Equal(3, _unit.BasicConfig.CT1);
 		}
 
 		[Fact]

@@ -33,7 +33,7 @@ namespace MeterStandIn
 
             var basic = new byte[16];
             Encoding.ASCII.GetBytes("EWM 1LN00.96").CopyTo(basic, 0);
-            basic[12] = 1; basic[13] = 5; basic[14] = 5; basic[15] = 0xFE;
+            basic[12] = 1; basic[13] = 2; basic[14] = 5; basic[15] = 0xFE;
             _settings['1'] = basic;
             var demand = new byte[51];
             PutBE(demand, 0, 2, 1000);
