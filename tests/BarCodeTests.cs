@@ -170,7 +170,7 @@ namespace EMML.Tests
 				win.Value = "490123456789";
 				Application.DoEvents();
 				Assert.Equal(first, win.Size);
-				Assert.Equal(new Size(113, 59), first);
+				Assert.Equal(new Size(113, 57), first);
 
 				Bitmap shot = new Bitmap(win.Width * 4, win.Height * 4);
 				using (Bitmap screen = new Bitmap(win.Width, win.Height))

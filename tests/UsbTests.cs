@@ -198,6 +198,7 @@ namespace EMML.Tests
 
 			Func<string, string, string> line = (file, name) =>
 				File.ReadAllLines(Path.Combine(folder, file), Encoding.Default).Single(l => l.StartsWith("\"" + name + "\","));
+			Assert.StartsWith("\"名称\",\"種別\",\"アドレス\",", File.ReadLines(Path.Combine(folder, "月別電力使用量-2026.csv"), Encoding.Default).First());
 			Assert.Equal("\"USB 41\",\"D-callⅢ\",\"41\",,,,,,731.0,781.0,118.7,,,,,", line("月別電力使用量-2026.csv", "USB 41"));
 			Assert.Equal("\"合計\",\"\",\"\",,,,,,1463.0,1563.0,292.5,,,,,", line("月別電力使用量-2026.csv", "合計"));
 			Assert.StartsWith("\"USB 42\",\"D-callⅢ\",\"42\",75.8,76.1,21.9,,", line("日別電力使用量-202611.csv", "USB 42"));
