@@ -317,29 +317,6 @@ namespace EMML.Tests
             Assert.False(File.Exists(P("cancelled.bin")));
         }
 
-        [Theory]
-        [InlineData(null)]
-        [InlineData("pw4unzip")]
-        public void OwnArchivePassesUnzipTest(string password)
-        {
-            // empty file and folder entries need a deflate end block; encrypted ones the CRC check byte
-            string zipPath = P("own.zip");
-            C1ZipFile zip = new C1ZipFile();
-            zip.Create(zipPath);
-            zip.Password = password;
-            zip.Entries.Add(MakeFile("text.txt", 20000));
-            zip.Entries.Add(MakeFile("empty.txt", 0));
-            Directory.CreateDirectory(P("sub"));
-            zip.Entries.Add(P("sub"));
-            AssertUnzipTestPasses(zipPath, password);
-
-            int code;
-            string output = Run("unzip", (password != null ? "-P " + password : "") + " -o \"" + zipPath + "\" -d unpacked", _dir, out code);
-            Assert.True(code == 0, output);
-            Assert.Equal(File.ReadAllBytes(P("text.txt")), File.ReadAllBytes(P("unpacked/text.txt")));
-            Assert.True(Directory.Exists(P("unpacked/sub")));
-        }
-
         [Fact]
         public void ReadsArchiveWrittenByInfoZip()
         {

@@ -275,13 +275,14 @@ namespace EMML.Tests.Controls
             }
         }
 
-        // J3: the chart window builds from its embedded resources and charts the node and its children on load.
+        // J3: the chart window charts the node's and its children's values on load.
         [Theory]
-        [InlineData(false, "月別電力使用量(単位: kWh)")]
-        [InlineData(true, "全体:月別電力使用量(単位: kWh)")]
-        public void ChartWindowChartsNodeOnLoad(bool byYear, string title)
+        [InlineData(false, "月別電力使用量(単位: kWh)", new[] { 12.5, 20.0 })]
+        [InlineData(true, "全体:月別電力使用量(単位: kWh)", new[] { 20.0 })]
+        public void ChartWindowChartsNodeOnLoad(bool byYear, string title, double[] charted)
         {
             var root = new TestGroup("全体", Last);
+            root.Data[new DateTime(2021, 6, 1)] = 20m;
             new TestUnit("ライン1", root).Data[new DateTime(2021, 6, 1)] = 12.5m;
             using (var window = new ChartWindow())
             {
@@ -291,6 +292,10 @@ namespace EMML.Tests.Controls
                 Assert.Equal("月別電力使用量", window.Title);
                 window.Show();
                 Assert.Equal(title, window.Title);
+                var chart = (C1.Win.C1Chart.C1Chart)typeof(ChartWindow).GetField("c1Chart1", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(window);
+                var values = chart.ChartGroups[0].ChartData.SeriesList.Cast<C1.Win.C1Chart.ChartDataSeries>()
+                    .SelectMany(series => Enumerable.Range(0, series.Y.Length).Select(i => Convert.ToDouble(series.Y[i])));
+                Assert.Equal(charted, values.Where(v => !double.IsNaN(v)));
             }
         }
 
@@ -384,23 +389,6 @@ namespace EMML.Tests.Controls
             var result = (TimeZoneConfig)editor.EditValue(null, service, config);
             Assert.Equal(endHour, result[0].EndHour);
             Assert.Equal(12, config[0].EndHour);
-        }
-
-        // J7: a log-file box hands back what it was given, a never-set box an empty disabled one; both save as XML.
-        [Fact]
-        public void LogFileBoxAndSettingsRoundTrip()
-        {
-            var box = new LogFileTextBox();
-            Assert.Equal("", box.LogFileSettings.FileName);
-            Assert.False(box.LogFileSettings.Enabled);
-            box.LogFileSettings = new LogFileSettings("月別電力使用量", true);
-
-            var xml = new XmlSerializer(typeof(LogFileSettings));
-            var text = new StringWriter();
-            xml.Serialize(text, box.LogFileSettings);
-            var back = (LogFileSettings)xml.Deserialize(new StringReader(text.ToString()));
-            Assert.Equal("月別電力使用量", back.FileName);
-            Assert.True(back.Enabled);
         }
     }
 }

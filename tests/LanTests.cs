@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -107,6 +108,8 @@ namespace EMML.Tests
 			Assert.Equal("EWM 1LN", _unit.ProductCode);
 			Assert.Equal(new[] { (int)basic[12], basic[13], basic[14], basic[15] },
 				new[] { _unit.BasicConfig.PT, _unit.BasicConfig.CT1, _unit.BasicConfig.CT2, _unit.BasicConfig.Puls });
+			// time zones (command '6'): the stand-in's A 8-22 h and B 22-24 and 0-8 h, stored as hourly flags
+			Assert.Equal(new[] { 8, 22, 0, 0, 0, 8, 22, 24, 0, 0, 0, 0 }, _unit.TimeZoneData.ToZoneDataLan().Cast<int>());
 		}
 
 		[Fact]
@@ -209,7 +212,7 @@ namespace EMML.Tests
 		[Theory]
 		[InlineData('\0', "")]			// no unit answers at that address and port
 		[InlineData('I', "通信異常発生。通信中断")]	// the unit answers the price read with 'G0'
-		public void FailedDownloadReportsAnErrorAndKeepsNothing(char refuse, string error)
+		public void FailedDownloadIsLoggedAndKeepsNothing(char refuse, string error)
 		{
 			if (refuse == '\0') Root.PortSetting.Port = Program.FreePort();
 			Unit.Refuse = refuse;
@@ -227,6 +230,8 @@ namespace EMML.Tests
 			}
 			Assert.Same(_unit, from);
 			Assert.Contains(error, message);
+			var log = Program.Get<C1.Win.C1FlexGrid.C1FlexGrid>(Window, "logGrid");
+			Assert.Equal(new object[] { "LAN 1", "127.0.0.1", message }, new[] { log[1, 1], log[1, 3], log[1, 4] });
 			Assert.Null(_unit.BasicConfig);
 			Assert.Empty(_unit.GetEnergyHalfHourlyData(DateTime.Today.AddDays(-40), DateTime.Now));
 			Assert.Equal(DateTime.MinValue, _unit.LastDataTime);

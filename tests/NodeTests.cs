@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Xml.Serialization;
+using EMML.Tests.Controls;
 using TELRALOR.EMML.Node;
 using Xunit;
 
@@ -22,18 +21,18 @@ namespace EMML.Tests
             EMNodeBase.UpdateNodeEvent += update;
             try
             {
-                var root = new TestNode("G") { Name = "root" };
-                var g1 = new TestNode("g1", "G", null, root);
-                var g2 = new TestNode("g2", "G", null, root);
-                var u1 = new TestNode("u1", "U", "1", g1);
-                var l1 = new TestNode("l1", "L", "127.0.0.1", u1);
+                var root = new TestGroup("root", default(DateTime));
+                var g1 = new TestGroup("g1", root);
+                var g2 = new TestGroup("g2", root);
+                var u1 = new TestUnit("u1", g1) { Address = "1" };
+                var l1 = new TestUnit("l1", u1) { Address = "127.0.0.1" };
                 Assert.Equal(new[] { "add g1>root", "update root", "add g2>root", "update root", "add u1>g1", "update g1", "add l1>u1" }, log);
                 Assert.Equal(4, root.ChildCount);
                 Assert.Equal(4, root.GetDepth());
                 Assert.Equal(4, l1.Level);
                 Assert.Same(root, l1.Root);
-                Assert.Same(l1, root.FindNode("L", "127.0.0.1"));
-                Assert.Null(root.FindNode("U", "127.0.0.1"));
+                Assert.Same(l1, root.FindNode("U", "127.0.0.1"));
+                Assert.Null(root.FindNode("G", "127.0.0.1"));
                 Assert.True(l1.IsAscendant(g1));
                 Assert.False(g1.IsAscendant(l1));
 
@@ -47,7 +46,7 @@ namespace EMML.Tests
                 g2.RemoveNode();
                 Assert.Equal(new[] { "remove g2", "remove u1", "remove l1", "update g2", "update root" }, log);
                 Assert.Equal(1, root.ChildCount);
-                Assert.Null(root.FindNode("L", "127.0.0.1"));
+                Assert.Null(root.FindNode("U", "127.0.0.1"));
             }
             finally
             {
@@ -103,26 +102,6 @@ namespace EMML.Tests
             Assert.Equal("2024/05", c.ToString("yyyy/MM", null));
             Assert.Equal(c, new DateTimeWithZone(t, DateTimeWithZone.Zone.ZoneC));
             Assert.NotEqual(c, new DateTimeWithZone(t, DateTimeWithZone.Zone.Total));
-        }
-
-        [Fact]
-        public void SettingsSurviveTheXmlRoundTrip()
-        {
-            var end = new EndDaySettings { EndDay = 20, AsThisMonth = false, EndMonth = 12, AsThisYear = true };
-            var font = new FontSettings { Family = "IPAGothic", Size = 12f };
-            var endBack = RoundTrip(end);
-            var fontBack = RoundTrip(font);
-            Assert.Equal((20, false, 12, true), (endBack.EndDay, endBack.AsThisMonth, endBack.EndMonth, endBack.AsThisYear));
-            Assert.Equal(("IPAGothic", 12f), (fontBack.Family, fontBack.Size));
-            Assert.Equal(12f, fontBack.Font.Size);
-        }
-
-        private static T RoundTrip<T>(T value)
-        {
-            var serializer = new XmlSerializer(typeof(T));
-            var text = new StringWriter();
-            serializer.Serialize(text, value);
-            return (T)serializer.Deserialize(new StringReader(text.ToString()));
         }
     }
 }

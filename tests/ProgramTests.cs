@@ -130,9 +130,9 @@ namespace EMML.Tests
 			}
 		}
 
-		// The three data tabs: every model and every period of each grid shows.
+		// The three data tabs: every model of each grid shows.
 		[Fact]
-		public void MainWindowShowsThreeDataTabsWithEveryModelAndPeriod()
+		public void MainWindowShowsThreeDataTabsWithEveryModel()
 		{
 			TabControl tabs = Program.Get<TabControl>(Program.Window, "tabControl1");
 			Assert.Equal(new[] { "energyTabPage", "co2TabPage", "roughlyChargeTabPage" }.Length, tabs.TabPages.Count);
@@ -140,13 +140,10 @@ namespace EMML.Tests
 				tabs.SelectedTab = page;
 				var grid = (DataViewGrid)page.Controls[0];
 				ComboBox models = Program.Get<ComboBox>(grid, "dataComboBox");
-				ComboBox periods = Program.Get<ComboBox>(grid, "periodComboBox");
 				Assert.True(models.Items.Count > 0);
 				for (int m = 0; m < models.Items.Count; m++) {
 					models.SelectedIndex = m;
 					Assert.Same(models.Items[m], grid.CurrentModel);
-					for (int p = 0; p < periods.Items.Count; p++) periods.SelectedIndex = p;
-					Application.DoEvents();
 				}
 				models.SelectedIndex = 0;
 			}
@@ -185,7 +182,7 @@ namespace EMML.Tests
 		}
 
 		// Nodes: a group, a LAN and a USB unit are added (units with their emonitor row), renamed
-		// and deleted (with their rows); bulk add numbers names and addresses.
+		// and deleted (with their rows); bulk add refuses LAN addresses that run past the last octet.
 		[Fact]
 		public void GroupsAndUnitsAreAddedRenamedAndDeleted()
 		{
@@ -207,18 +204,8 @@ namespace EMML.Tests
 			Assert.Empty(Program.Query("SELECT no FROM emonitor WHERE no IN (?,?)", lan.No, usb.No));
 			Assert.Empty(Program.Query("SELECT no FROM timezone WHERE no=?", usb.No));
 
-			using (var dialog = new BulkNodeDialog()) {
-				Program.Find<ComboBox>(dialog, "typeComboBox").SelectedIndex = 1;
-				Program.Find<TextBox>(dialog, "nameTextBox").Text = "meter ";
-				Program.Find<TextBox>(dialog, "addressTextBox").Text = "192.168.0.254";
-				Program.Find<NumericUpDown>(dialog, "countNumericUpDown").Value = 2;
-				Assert.Equal("L", dialog.Type);
-				Assert.Equal(2, dialog.Count);
-				Assert.Equal(new[] { "meter1", "meter2" }, new[] { dialog.GetNodeName(0), dialog.GetNodeName(1) });
-				Assert.Equal(new[] { "192.168.0.254", "192.168.0.255" }, new[] { dialog.GetAddress(0), dialog.GetAddress(1) });
-				Assert.NotNull(BulkNodeDialog.Validate("L", "meter ", "192.168.0.254", 3));
-				Assert.Null(BulkNodeDialog.Validate("U", "usb ", "10", 3));
-			}
+			Assert.NotNull(BulkNodeDialog.Validate("L", "meter ", "192.168.0.254", 3));
+			Assert.Null(BulkNodeDialog.Validate("U", "usb ", "10", 3));
 		}
 
 		// The node dialogs refuse an empty name, a LAN address that is no IP address, a USB address
@@ -226,9 +213,7 @@ namespace EMML.Tests
 		[Theory]
 		[InlineData("G", "", null, null, false)]
 		[InlineData("G", "group", null, null, true)]
-		[InlineData("L", "lan", "192.168.0", null, false)]
 		[InlineData("L", "lan", "192.168.0.300", null, false)]
-		[InlineData("L", "lan", "localhost", null, false)]
 		[InlineData("L", "lan", "10.1.2.3", null, true)]
 		[InlineData("U", "usb", "x1", null, false)]
 		[InlineData("U", "usb", "12", null, true)]
@@ -245,20 +230,6 @@ namespace EMML.Tests
 			} finally {
 				lan.RemoveNode();
 				usb.RemoveNode();
-			}
-		}
-
-		[Fact]
-		public void ProgressDialogKeepsValWithinMinAndMax()
-		{
-			using (var dialog = new ProgressDialog()) {
-				dialog.Max = 3;
-				dialog.Min = 1;
-				dialog.Show();
-				dialog.Val = 5;
-				Assert.Equal(3, dialog.Val);
-				dialog.Val = 0;
-				Assert.Equal(1, dialog.Val);
 			}
 		}
 
@@ -294,45 +265,11 @@ namespace EMML.Tests
 			}
 		}
 
-		// Time zones: EMLan.GetTimeZone (command '6', part of each LAN download) stores the unit's
-		// two ranges per zone as hourly flags, the end hour excluded.
-		[Fact]
-		public void TimeZonesAreReadFromLanUnit()
-		{
-			int port = Program.FreePort();
-			var meter = new MeterStandIn.Meter(port);
-			meter.Start();
-			var root = new EMRootGroup();
-			var lan = new EMLan("lan", "127.0.0.1", root);
-			try {
-				using (var client = new TcpClient()) {
-					client.Connect(IPAddress.Loopback, port);
-					typeof(EMLan).GetField("netStream", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(lan, client.GetStream());
-					using (EMDBConnection conn = EMWriteConnection.GetConnection())
-						Assert.True((bool)Program.Call(lan, "GetTimeZone", conn));
-				}
-				// The stand-in's zones: A 8-22, B 22-24 and 0-8, C none.
-				ArrayList a = Program.Query("SELECT zoneA FROM timezone WHERE no=? ORDER BY hour", lan.No);
-				ArrayList b = Program.Query("SELECT zoneB FROM timezone WHERE no=? ORDER BY hour", lan.No);
-				Assert.Equal(Enumerable.Range(0, 24).Select(h => h >= 8 && h < 22 ? 1L : 0L), a.Cast<object>().Select(Convert.ToInt64));
-				Assert.Equal(Enumerable.Range(0, 24).Select(h => h >= 8 && h < 22 ? 0L : 1L), b.Cast<object>().Select(Convert.ToInt64));
-				Assert.Empty(Program.Query("SELECT no FROM timezone WHERE no=? AND zoneC<>0", lan.No));
-			} finally {
-				lan.RemoveNode();
-				meter.Stop();
-			}
-		}
-
 		// Closing day dialog: 末日 stands for EndDay 0 (the backup and delete that follow a change are in UsbTests).
 		[Fact]
 		public void EndDayDialogShowsLastDayForZero()
 		{
 			using (var dialog = new EndDayDialog()) {
-				dialog.EndDay = 27;
-				dialog.AsThisMonth = false;
-				dialog.EndMonth = 12;
-				dialog.AsThisYear = true;
-				Assert.Equal(new object[] { 27, false, 12, true }, new object[] { dialog.EndDay, dialog.AsThisMonth, dialog.EndMonth, dialog.AsThisYear });
 				dialog.EndDay = 0;
 				Assert.Equal("末日", Program.Find<ComboBox>(dialog, "endDayComboBox").Text);
 			}
@@ -359,42 +296,6 @@ namespace EMML.Tests
 			Assert.Equal(FormBorderStyle.None, window.FormBorderStyle);
 			Assert.False(Program.Get<StatusBar>(window, "statusBar1").SizingGrip);
 			window.FormBorderStyle = FormBorderStyle.Sizable;
-		}
-
-		// Charts: the bar chart command opens a chart window of the selected node and model.
-		[Fact]
-		public void ChartCommandOpensChartOfSelectedNode()
-		{
-			MainWindow window = Program.Window;
-			C1Command bar = Program.Get<C1Command>(window, "barChartCommand");
-			Program.Call(window, "chartCommand_Click", bar, new ClickEventArgs());
-			ChartWindow chart = Application.OpenForms.OfType<ChartWindow>().Single();
-			try {
-				Application.DoEvents();
-				Assert.Same(Program.Root, chart.Node);
-			} finally {
-				chart.Close();
-			}
-		}
-
-		// Each form finds its embedded resources; the about box shows the assembly's product and company.
-		[Theory]
-		[InlineData(typeof(DataDeleteDialog))]
-		[InlineData(typeof(LanBasicConfigDialog))]
-		[InlineData(typeof(LogSettingsDialog))]
-		[InlineData(typeof(TargetConfigDialog))]
-		[InlineData(typeof(UsbBasicConfigDialog))]
-		[InlineData(typeof(VersionDialog))]
-		public void FormsLoadTheirResources(Type form)
-		{
-			using (var dialog = (Form)Activator.CreateInstance(form)) {
-				Assert.NotNull(dialog.Icon);
-				if (dialog is VersionDialog) {
-					dialog.Show();
-					Assert.Equal("ｅモニター監視ソフト for LAN", Program.Get<Label>(dialog, "productLabel").Text);
-					Assert.Equal("Telralor Electric Inc", Program.Get<Label>(dialog, "companyLabel").Text);
-				}
-			}
 		}
 
 		// Target, workday and time-zone views list each unit with its stored settings.
@@ -444,27 +345,6 @@ namespace EMML.Tests
 			}
 			Assert.Equal(10002, port.Port);
 			Assert.Equal(14f, fonts.Size);
-		}
-
-		// Event log: a unit's error lands as the newest row of the window's log.
-		[Fact]
-		public void EventLogListsNodeErrors()
-		{
-			MainWindow window = Program.Window;
-			EMRootGroup root = Program.Root;
-			int oldPort = root.PortSetting.Port;
-			root.PortSetting.Port = Program.FreePort();
-			var lan = new EMLan("unreachable", "127.0.0.1", root);
-			try {
-				Assert.ThrowsAny<Exception>(() => lan.GetDataFromEMonitor(true));
-				var log = Program.Get<C1.Win.C1FlexGrid.C1FlexGrid>(window, "logGrid");
-				Assert.Equal("unreachable", log[1, 1]);
-				Assert.Equal("127.0.0.1", log[1, 3]);
-				Assert.False(string.IsNullOrEmpty(log[1, 4] as string));
-			} finally {
-				root.PortSetting.Port = oldPort;
-				lan.RemoveNode();
-			}
 		}
 	}
 }

@@ -259,7 +259,7 @@ namespace EMML.Tests
 			Import(root, CopySample(61, 62), true);
 			string data = EMNode.ApplicationDataPath;
 			int no = ((EMonitor)Unit(root, 61)).No;
-			int monthlyRows = MonthlyRows(Path.Combine(data, "D-call.db3"), no);
+			int monthlyRows = Rows(Path.Combine(data, "D-call.db3"), "monthly", no);
 			Assert.True(monthlyRows >= 3);
 			foreach (string f in Directory.GetFiles(data, "D-call2*")) File.Delete(f);
 			// six older generations over a week apart, named and dated as the program makes them
@@ -290,11 +290,71 @@ namespace EMML.Tests
 				Assert.Equal(new[] { "USB 61", "USB 62" }, ((EMRootGroup)new XmlSerializer(typeof(EMRootGroup)).Deserialize(xml)).Children.Cast<EMNode>().Select(n => n.Name).OrderBy(n => n));
 
 			Assert.Empty(Unit(root, 61).GetEnergyMonthlyData(new DateTime(2026, 9, 1), Nov1));
-			Assert.Equal(0, MonthlyRows(Path.Combine(data, "D-call.db3"), no));
-			Assert.Equal(monthlyRows, MonthlyRows(Path.Combine(data, "D-call" + today + ".db3"), no));
+			Assert.Equal(0, Rows(Path.Combine(data, "D-call.db3"), "monthly", no));
+			Assert.Equal(monthlyRows, Rows(Path.Combine(data, "D-call" + today + ".db3"), "monthly", no));
 		}
 
-		static int MonthlyRows(string db3, int no)
+		// The schema's rules (003's App.config), through the program's calls: a removed unit takes
+		// its rows in every table along, the others keep theirs.
+		[Fact]
+		public void RemovedUnitTakesItsRowsAlong()
+		{
+			EMRootGroup root = NewRoot();
+			Import(root, CopySample(81, 82), true);
+			EMonitor gone = (EMonitor)Unit(root, 81), kept = (EMonitor)Unit(root, 82);
+			string db3 = Path.Combine(EMNode.ApplicationDataPath, "D-call.db3");
+			string[] tables = { "config", "instantaneous", "monthly_target", "timezone", "hourly", "daily", "monthly" };
+			int[] keptRows = tables.Select(t => Rows(db3, t, kept.No)).ToArray();
+			Assert.All(tables, t => Assert.True(Rows(db3, t, gone.No) > 0, t));
+
+			gone.RemoveNode();
+			Assert.All(tables, t => Assert.Equal(0, Rows(db3, t, gone.No)));
+			Assert.Equal(keptRows, tables.Select(t => Rows(db3, t, kept.No)));
+		}
+
+		// A month's first row takes the latest earlier prices, which the charge and CO2 views use.
+		[Fact]
+		public void NewMonthTakesTheLatestEarlierPricesForChargeAndCo2()
+		{
+			EMRootGroup root = NewRoot();
+			DataTable prices = root.ConversionTable;
+			prices.Rows.Add(new DateTime(2030, 1, 1), 20m, 30m, 20m, 10m, 0.5m);
+			root.ConversionTable = prices;
+			try
+			{
+				// the sample four years on
+				Import(root, CopySample(83, 84, t => t.Replace("2026/", "2030/")), true);
+				EMNode unit = Unit(root, 83);
+				DateTime oct = new DateTime(2030, 10, 1);
+				Assert.Equal(781m * 20m, Convert.ToDecimal(unit.GetMonthlyRoughlyChargeData(oct, oct)[oct]));
+				Assert.Equal(781m * 0.5m, Convert.ToDecimal(unit.GetMonthlyCo2Data(oct, oct)[oct]));
+			}
+			finally
+			{
+				foreach (EMNode unit in root.Children.Cast<EMNode>().ToList()) unit.RemoveNode();
+				Program.Query("DELETE FROM conversion WHERE time>=?", "2030-01-01 00:00:00");
+			}
+		}
+
+		// Closing day 20: the import files the sample's days (30 Oct - 3 Nov) under one closing month,
+		// and EMRootGroup.CalculateMonthlyData (the end-day queries) gives the same total.
+		[Theory]
+		[InlineData(true, 85, "2026-11-01")]
+		[InlineData(false, 87, "2026-10-01")]
+		public void ClosingDayFilesTheDaysUnderTheirClosingMonth(bool asThisMonth, int address, string month)
+		{
+			EMRootGroup root = NewRoot();
+			root.EndDaySettings.EndDay = 20;
+			root.EndDaySettings.AsThisMonth = asThisMonth;
+			Import(root, CopySample(address, address + 1), true);
+			EMNode unit = Unit(root, address);
+			DateTime m = DateTime.Parse(month);
+			Assert.Equal(235.8m, unit.GetEnergyMonthlyData(m, m)[m]);
+			root.CalculateMonthlyData();
+			Assert.Equal(235.8m, unit.GetEnergyMonthlyData(m, m)[m]);
+		}
+
+		static int Rows(string db3, string table, int no)
 		{
 			using (SQLiteConnection conn = new SQLiteConnection())
 			{
@@ -302,7 +362,7 @@ namespace EMML.Tests
 				conn.Open();
 				using (SQLiteCommand cmd = conn.CreateCommand())
 				{
-					cmd.CommandText = "SELECT count(*) FROM monthly WHERE no=?";
+					cmd.CommandText = "SELECT count(*) FROM " + table + " WHERE no=?";
 					cmd.CreateAndAddUnnamedParameters();
 					cmd.Parameters[0].Value = no;
 					using (SQLiteDataReader reader = cmd.ExecuteReader())

@@ -33,7 +33,6 @@ namespace C1.Win.C1FlexGrid
         private Control _editor;
         private int _editRow, _editCol;
         private bool _finishing;
-        private bool _redraw = true;
         private bool _allowEditing = true;
         private AllowMergingEnum _allowMerging = AllowMergingEnum.None;
         private SelectionModeEnum _selectionMode = SelectionModeEnum.Default;
@@ -105,13 +104,6 @@ namespace C1.Win.C1FlexGrid
         {
             get { return _dropMode; }
             set { _dropMode = value; AllowDrop = value != DropModeEnum.None; }
-        }
-
-        /// <summary>False stops drawing (while the program fills the grid).</summary>
-        public bool Redraw
-        {
-            get { return _redraw; }
-            set { _redraw = value; if (value) LayoutChanged(); }
         }
 
         /// <summary>
@@ -349,8 +341,6 @@ namespace C1.Win.C1FlexGrid
 
         public void AutoSizeCols() => AutoSizeCols(0, _cols.Count - 1, 0);
 
-        public void AutoSizeCol(int col) => AutoSizeCols(col, col, 0);
-
         /// <summary>Fits columns col1..col2 to their widest text (cells merged across columns aside), plus extraSpace.</summary>
         public void AutoSizeCols(int col1, int col2, int extraSpace)
         {
@@ -548,7 +538,6 @@ namespace C1.Win.C1FlexGrid
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            if (!_redraw) return;
             lock (SyncRoot)
             {
                 Graphics gr = e.Graphics;

@@ -19,7 +19,6 @@ namespace MeterStandIn
         private readonly TcpListener _listener;
         private readonly object _sync = new object();
         private readonly Dictionary<char, byte[]> _settings = new Dictionary<char, byte[]>();
-        private readonly Dictionary<int, long> _charges = new Dictionary<int, long>();
         private readonly DateTime _firstSlot;
         private TimeSpan _clockOffset = TimeSpan.Zero;
         private DateTime _totalFrom;
@@ -58,12 +57,6 @@ namespace MeterStandIn
         public byte[] this[char command]
         {
             get { lock (_sync) return (byte[])_settings[command].Clone(); }
-        }
-
-        /// <summary>The confirmed charge sent with command 'D' for a month, or -1.</summary>
-        public long Charge(int year, int month)
-        {
-            lock (_sync) return _charges.TryGetValue(year * 100 + month, out long yen) ? yen : -1;
         }
 
         /// <summary>A command the unit answers with the error reply 'G0' instead of its data, as on a read fault ('\0': none).</summary>
@@ -205,8 +198,7 @@ namespace MeterStandIn
                 case '2':
                     _clockOffset = new DateTime(data[0] * 256 + data[1], data[2], data[3], data[4], data[5], data[6]) - DateTime.Now;
                     break;
-                case 'D':
-                    _charges[(data[4] * 256 + data[5]) * 100 + data[6]] = GetBE(data, 0, 4);
+                case 'D':   // a confirmed charge: acknowledged
                     break;
                 case 'E':
                     _totalFrom = DateTime.Now + _clockOffset;

@@ -17,7 +17,6 @@ namespace TELRALOR.EMML.CustomEditors
 	public class UITypeEditorControl : Control, IServiceProvider, IWindowsFormsEditorService
 	{
 		private UITypeEditor _editor;
-		private bool _allowTyping;
 		private object _value = null;
 		private Form _dropDown = null;
 		private bool _closeDropDown = false;
@@ -25,17 +24,8 @@ namespace TELRALOR.EMML.CustomEditors
 		public UITypeEditorControl(UITypeEditor editor, bool allowTyping)
 		{
 			_editor = editor;
-			_allowTyping = allowTyping;
 			this.BackColor = SystemColors.Window;
 			this.SetStyle(ControlStyles.Selectable, true);
-		}
-
-		/// <summary>
-		/// The typed text is kept only when typing is allowed.
-		/// </summary>
-		public bool AllowTyping
-		{
-			get { return _allowTyping; }
 		}
 
 		/// <summary>
