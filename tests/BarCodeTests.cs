@@ -201,7 +201,11 @@ namespace EMML.Tests
 		{
 			StringWriter html = new StringWriter();
 			web.RenderControl(new HtmlTextWriter(html));
-			string s = html.ToString();
+			return ImageSrc(html.ToString());
+		}
+
+		static string ImageSrc(string s)
+		{
 			int i = s.IndexOf("src=\"") + 5;
 			return HttpUtility.HtmlDecode(s.Substring(i, s.IndexOf('"', i) - i));
 		}
@@ -221,7 +225,8 @@ namespace EMML.Tests
 			string plusSrc = "/_BarCode.aspx?" + Convert.ToBase64String(Encoding.Default.GetBytes(prm));
 			Assert.Contains("+", plusSrc);
 
-			// the example host serves 005_GrapeCityBarCode/web/_BarCode.aspx through System.Web
+			// the example host serves its page (examples/BarCodeWebHost/Default.aspx) at / and
+			// 005_GrapeCityBarCode/web/_BarCode.aspx through System.Web
 			string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
 			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 			free.Start();
@@ -236,7 +241,10 @@ namespace EMML.Tests
 				{
 					Assert.StartsWith("listening", host.StandardOutput.ReadLine());
 					WebClient client = new WebClient();
-					foreach (var c in new[] { Tuple.Create(src, "ABC"), Tuple.Create(plusSrc, "ABC"), Tuple.Create(sources[1], "BINARY") })
+					// the page holds the control: a Code128 of EMML-2026
+					string pageSrc = ImageSrc(client.DownloadString("http://127.0.0.1:" + port + "/"));
+					Assert.StartsWith("/_BarCode.aspx?", pageSrc);
+					foreach (var c in new[] { Tuple.Create(pageSrc, "EMML-2026"), Tuple.Create(src, "ABC"), Tuple.Create(plusSrc, "ABC"), Tuple.Create(sources[1], "BINARY") })
 					{
 						byte[] png = client.DownloadData("http://127.0.0.1:" + port + c.Item1);
 						using (Bitmap bmp = new Bitmap(new MemoryStream(png)))

@@ -6,9 +6,10 @@ using System.Web;
 using System.Web.Hosting;
 
 // Usage: BarCodeWebHost <site folder, e.g. 005_GrapeCityBarCode/web> [port, default 8080]
-// Does the web server's part where xsp4 does not start: copies the site to a temporary folder
-// with this program's assemblies (GrapeCityBarCode.dll ...) in bin/, starts ASP.NET there and
-// answers http://127.0.0.1:port/ through it, e.g. the control's /_BarCode.aspx?... images.
+// Does the web server's part where xsp4 does not start: copies the site and this example's page
+// (Default.aspx) to a temporary folder with this program's assemblies (GrapeCityBarCode.dll ...)
+// in bin/, starts ASP.NET there and answers http://127.0.0.1:port/ (the page) and the control's
+// /_BarCode.aspx?... images through it.
 class Program
 {
 	static void Main(string[] args)
@@ -17,6 +18,7 @@ class Program
 		Directory.CreateDirectory(Path.Combine(site, "bin"));
 		foreach (string f in Directory.GetFiles(args[0]))
 			File.Copy(f, Path.Combine(site, Path.GetFileName(f)));
+		File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Default.aspx"), Path.Combine(site, "Default.aspx"));
 		foreach (string f in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
 			File.Copy(f, Path.Combine(site, "bin", Path.GetFileName(f)));
 		File.Copy(typeof(Program).Assembly.Location, Path.Combine(site, "bin", Path.GetFileName(typeof(Program).Assembly.Location)));
@@ -31,7 +33,7 @@ class Program
 			HttpListenerContext ctx = listener.GetContext();
 			string type;
 			int status;
-			byte[] body = host.Process(ctx.Request.Url.AbsolutePath.TrimStart('/'), ctx.Request.Url.Query.TrimStart('?'), out type, out status);
+			byte[] body = host.Process(ctx.Request.Url.AbsolutePath == "/" ? "Default.aspx" : ctx.Request.Url.AbsolutePath.TrimStart('/'), ctx.Request.Url.Query.TrimStart('?'), out type, out status);
 			ctx.Response.StatusCode = status;
 			if (type != null)
 				ctx.Response.ContentType = type;
