@@ -71,6 +71,20 @@ namespace EMML.Tests
 			Assert.Equal(expected, r.Text);
 			if (type == BarType.EAN128)
 				Assert.Equal("]C1", r.ResultMetadata[ResultMetadataType.SYMBOLOGY_IDENTIFIER]);
+			// the human-readable text under the bars keeps its strokes at the screen's and the web page's
+			// resolutions too (the 1-bit image once kept only a pixel or two of the anti-aliased text)
+			foreach (int dpi in new[] { 96, 100 })
+				Assert.True(TextInk((Bitmap)Make(type, option, value).CreateBitmap(dpi)) > 4 * value.Length, dpi + " dpi");
+		}
+
+		// bar-coloured pixels above the evaluation band in the columns that hold no bar at the top: the text
+		static int TextInk(Bitmap bmp)
+		{
+			int n = 0;
+			for (int y = 0; y < bmp.Height && BlackIn(bmp, y) <= bmp.Width * 3 / 4; y++)
+				for (int x = 0; x < bmp.Width; x++)
+					if (bmp.GetPixel(x, y).R == 0 && bmp.GetPixel(x, 0).R != 0) n++;
+			return n;
 		}
 
 		[Theory]

@@ -630,10 +630,10 @@ namespace GrapeCity.BarCode
 				    for (x = 0; x < bmp1.Width; x++)
 				    {
 					    int ptn = x * 3;
-						// GDI+ stores 24bpp pixels in BGR order. Only pixels exactly equal to the
-						// fore colour become set bits, so anti-aliased pixels fall to the
-						// background.
-						if (foreColor.B == imgPtr1[ptn] && foreColor.G == imgPtr1[ptn+1] && foreColor.R == imgPtr1[ptn+2]){
+						// GDI+ stores 24bpp pixels in BGR order. Pixels at least a third of the way
+						// from the back colour to the fore colour become set bits, so the thin
+						// strokes of anti-aliased text are kept.
+						if (Math.Abs(foreColor.B - imgPtr1[ptn]) + Math.Abs(foreColor.G - imgPtr1[ptn+1]) + Math.Abs(foreColor.R - imgPtr1[ptn+2]) < 2 * (Math.Abs(backColor.B - imgPtr1[ptn]) + Math.Abs(backColor.G - imgPtr1[ptn+1]) + Math.Abs(backColor.R - imgPtr1[ptn+2]))){
 							// A new 1bpp bitmap starts zeroed and each bit is added only once, so
 							// this addition works as a bitwise OR, with the most significant bit
 							// first.
