@@ -71,6 +71,20 @@ namespace EMML.Tests
 			Assert.Equal(expected, r.Text);
 			if (type == BarType.EAN128)
 				Assert.Equal("]C1", r.ResultMetadata[ResultMetadataType.SYMBOLOGY_IDENTIFIER]);
+			// the human-readable text under the bars keeps its strokes at the screen's and the web page's
+			// resolutions too (the 1-bit image once kept only a pixel or two of the anti-aliased text)
+			foreach (int dpi in new[] { 96, 100 })
+				Assert.True(TextInk((Bitmap)Make(type, option, value).CreateBitmap(dpi)) > 4 * value.Length, dpi + " dpi");
+		}
+
+		// bar-coloured pixels above the evaluation band in the columns that hold no bar at the top: the text
+		static int TextInk(Bitmap bmp)
+		{
+			int n = 0;
+			for (int y = 0; y < bmp.Height && BlackIn(bmp, y) <= bmp.Width * 3 / 4; y++)
+				for (int x = 0; x < bmp.Width; x++)
+					if (bmp.GetPixel(x, y).R == 0 && bmp.GetPixel(x, 0).R != 0) n++;
+			return n;
 		}
 
 		[Theory]
@@ -201,7 +215,11 @@ namespace EMML.Tests
 		{
 			StringWriter html = new StringWriter();
 			web.RenderControl(new HtmlTextWriter(html));
-			string s = html.ToString();
+			return ImageSrc(html.ToString());
+		}
+
+		static string ImageSrc(string s)
+		{
 			int i = s.IndexOf("src=\"") + 5;
 			return HttpUtility.HtmlDecode(s.Substring(i, s.IndexOf('"', i) - i));
 		}
@@ -221,7 +239,8 @@ namespace EMML.Tests
 			string plusSrc = "/_BarCode.aspx?" + Convert.ToBase64String(Encoding.Default.GetBytes(prm));
 			Assert.Contains("+", plusSrc);
 
-			// the example host serves 005_GrapeCityBarCode/web/_BarCode.aspx through System.Web
+			// the example host serves its page (examples/BarCodeWebHost/Default.aspx) at / and
+			// 005_GrapeCityBarCode/web/_BarCode.aspx through System.Web
 			string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
 			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 			free.Start();
@@ -236,7 +255,10 @@ namespace EMML.Tests
 				{
 					Assert.StartsWith("listening", host.StandardOutput.ReadLine());
 					WebClient client = new WebClient();
-					foreach (var c in new[] { Tuple.Create(src, "ABC"), Tuple.Create(plusSrc, "ABC"), Tuple.Create(sources[1], "BINARY") })
+					// the page holds the control: a Code128 of EMML-2026
+					string pageSrc = ImageSrc(client.DownloadString("http://127.0.0.1:" + port + "/"));
+					Assert.StartsWith("/_BarCode.aspx?", pageSrc);
+					foreach (var c in new[] { Tuple.Create(pageSrc, "EMML-2026"), Tuple.Create(src, "ABC"), Tuple.Create(plusSrc, "ABC"), Tuple.Create(sources[1], "BINARY") })
 					{
 						byte[] png = client.DownloadData("http://127.0.0.1:" + port + c.Item1);
 						using (Bitmap bmp = new Bitmap(new MemoryStream(png)))
