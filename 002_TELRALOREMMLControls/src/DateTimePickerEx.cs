@@ -54,6 +54,9 @@ namespace TELRALOR.EMML.Controls
 			this.Format = DateTimePickerFormat.Custom;
 			this.ShowUpDown = true;
 			this.Size = new Size(104, 19);
+			// Mono's drop-down calendar makes each day cell Font.Height tall and libgdiplus draws no
+			// clipped text taller than that, which hides the days at the default 8.25 pt; 11 pt fits.
+			this.CalendarFont = new Font(this.CalendarFont.FontFamily, 11f);
             this.ValueChanged += new EventHandler(DateTimePickerEx_ValueChanged);
 		}
 
