@@ -292,7 +292,7 @@ namespace EMML.Tests.Controls
                 Assert.Equal("月別電力使用量", window.Title);
                 window.Show();
                 Assert.Equal(title, window.Title);
-                var chart = (C1.Win.C1Chart.C1Chart)typeof(ChartWindow).GetField("c1Chart1", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(window);
+                var chart = Program.Get<C1.Win.C1Chart.C1Chart>(window, "c1Chart1");
                 var values = chart.ChartGroups[0].ChartData.SeriesList.Cast<C1.Win.C1Chart.ChartDataSeries>()
                     .SelectMany(series => Enumerable.Range(0, series.Y.Length).Select(i => Convert.ToDouble(series.Y[i])));
                 Assert.Equal(charted, values.Where(v => !double.IsNaN(v)));
