@@ -197,9 +197,9 @@ namespace C1.C1Flash.Base
             placeStream.WriteBits((this._pName == null) ? 0U : 1U, 1);
             placeStream.WriteBits(this._bHasRatio ? 1U : 0U, 1);
             placeStream.WriteBits((this._pColorTransform == null) ? 0U : 1U, 1);
-            // The matrix flag is set for any non-null matrix, yet an identity matrix is not
-            // written below, so it must not reach here with the flag set.
-            placeStream.WriteBits((this._pMatrix == null) ? 0U : 1U, 1);
+            // The matrix flag is set only for a non-null, non-identity matrix, matching what is
+            // written below.
+            placeStream.WriteBits((this._pMatrix == null || this._pMatrix.Identity) ? 0U : 1U, 1);
             placeStream.WriteBits(this._bHasChar ? 1U : 0U, 1);
             placeStream.WriteBits(this._bHasMove ? 1U : 0U, 1);
             placeStream.WriteWord((uint)this._nDepth);
@@ -648,12 +648,7 @@ namespace C1.C1Flash.Base
             }
             btn2Action.WriteByte(0);
 
-            // The offset counts from the start of the offset field itself, so its own 2 bytes are
-            // added to the action block size.
-            uint nActionOffset = btn2Action.Size + 2; // 2 = size of "action offset"
-            defStream.WriteWord((uint)nActionOffset);
-            // The condition actions are written before the button records here.
-            defStream.Append(btn2Action);
+            FSWFStream btnRecords = new FSWFStream();
 
             {
                 int nCount = this._pButtonRecords.Count;
@@ -665,13 +660,21 @@ namespace C1.C1Flash.Base
                     // needs at least one record to end the list.
                     if (i == (nCount - 1))
                     {
-                        br.WriteEndRecordToSWFStream(defStream);
+                        br.WriteEndRecordToSWFStream(btnRecords);
                     }
                     else
                     {
-                        br.WriteToSWFStream(defStream);
+                        br.WriteToSWFStream(btnRecords);
                     }
                 }
+
+                // The offset counts from the start of the offset field itself, so its own 2 bytes are
+                // added to the size of the button records.
+                uint nActionOffset = btnRecords.Size + 2; // 2 = size of "action offset"
+                defStream.WriteWord((uint)nActionOffset);
+                defStream.Append(btnRecords);
+                // The condition actions follow the button records.
+                defStream.Append(btn2Action);
 
                 stream.WriteToStream(SwfTagCode.DefineButton2, defStream.Size, defStream);
             }
@@ -1123,9 +1126,9 @@ namespace C1.C1Flash.Base
 
             foreach (GlyphEntry i in _pGlyph)
             {
-                // advance holds the character code here; a code above 65530 turns on the
+                // advance holds the character code here; a code above 255 turns on the
                 // wide-codes flag.
-                if (i.advance > 65530)
+                if (i.advance > 255)
                 {
                     bias32 = true;
                 }
@@ -1158,6 +1161,10 @@ namespace C1.C1Flash.Base
                                 i.shape.WriteToSWFStream(defGlyphStream);
                                 ++ij;
                             }
+                            if ((uint)(_pGlyph.Count + 1) * 2 + defGlyphStream.Size > 0xFFFF)
+                            {
+                                bBiggerSize = true;
+                            }
 
                             //****    1. Define ID
                             defWriteStream.WriteWord((uint)this.ID);
@@ -1184,8 +1191,8 @@ namespace C1.C1Flash.Base
                                     defWriteStream.WriteBits(1U, 1);
                                     break;
                             }
-                            // The offset width flag is set once any glyph starts past 0xFFFF
-                            // bytes.
+                            // The offset width flag is set once any offset, counted from the
+                            // offset table, would pass 0xFFFF bytes.
                             defWriteStream.WriteBits(bBiggerSize ? 1U : 0U, 1);     // Define FlashOffset Width
                             defWriteStream.WriteBits(bias32 ? 1U : 0U, 1);           // wide character codes
                             defWriteStream.WriteBits(_bItalic ? 1U : 0U, 1);         // italic style
@@ -1200,20 +1207,32 @@ namespace C1.C1Flash.Base
                             defWriteStream.WriteWord((uint)_pGlyph.Count);   // glyph characters
 
                             //****    5. Write GlyphShape Offsets
+                            // Offsets count from the start of the offset table, which is
+                            // followed by the code table offset.
+                            uint nOffsetSize = bBiggerSize ? 4U : 2U;
+                            uint nTableSize = (uint)(_pGlyph.Count + 1) * nOffsetSize;
                             ij = 0;
                             while (glyphShapeOffsetTable != null && ij < glyphShapeOffsetTable.Length)
                             {
                                 if (bBiggerSize)
                                 {
-                                    defWriteStream.WriteWord((uint)glyphShapeOffsetTable[ij]);
+                                    defWriteStream.WriteDWord(nTableSize + glyphShapeOffsetTable[ij]);
                                 }
                                 else
                                 {
                                     // When the wide flag is off, each offset is written as a
-                                    // single byte, so an offset above 255 would be cut short.
-                                    defWriteStream.WriteByte((uint)glyphShapeOffsetTable[ij]);
+                                    // 16-bit word.
+                                    defWriteStream.WriteWord(nTableSize + glyphShapeOffsetTable[ij]);
                                 }
                                 ++ij;
+                            }
+                            if (bBiggerSize)
+                            {
+                                defWriteStream.WriteDWord(nTableSize + defGlyphStream.Size);
+                            }
+                            else
+                            {
+                                defWriteStream.WriteWord(nTableSize + defGlyphStream.Size);
                             }
 
                             defWriteStream.Append(defGlyphStream);
@@ -1223,7 +1242,8 @@ namespace C1.C1Flash.Base
                             {
                                 // These are the character codes, stored in the advance field by
                                 // AddGlyph.
-                                defWriteStream.WriteWord(i.advance);
+                                if (bias32) defWriteStream.WriteWord(i.advance);
+                                else defWriteStream.WriteByte(i.advance);
                             }
 
                             if (this._bHasLayout)
@@ -1246,9 +1266,8 @@ namespace C1.C1Flash.Base
                                 defWriteStream.WriteWord((uint)this._pKernings.Count);
                                 foreach (KerningRecord ker in _pKernings)
                                 {
-                                    // Kerning codes are always written as single bytes here,
-                                    // whatever the wide-codes flag says.
-                                    ker.UseWideCodes = false;
+                                    // Kerning codes follow the wide-codes flag of the font.
+                                    ker.UseWideCodes = bias32;
                                     ker.WriteToSWFStream(defWriteStream);
                                 }
                             }
@@ -1295,9 +1314,9 @@ namespace C1.C1Flash.Base
             FSWFStream fdtStream = new FSWFStream();
             foreach (ushort code in _codes)
             {
-                // Any code above 65530 switches all codes to 2-byte form; otherwise each code is
-                // cut to one byte.
-                if (code > 65530)
+                // Any code above 255 switches all codes to 2-byte form; otherwise each code fits
+                // in one byte.
+                if (code > 255)
                 {
                     wideCodes = 1;
                 }
