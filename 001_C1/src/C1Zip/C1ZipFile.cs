@@ -259,8 +259,9 @@ namespace C1.C1Zip
                     // Cuts the file at the start of the central directory and keeps all entry
                     // data, so the directory and end record can be rewritten with the new comment.
                     // WriteCentralDirectory takes the new directory offset from the stream
-                    // position, which SetLength moves back to the new end when it lay past it.
+                    // position, so the stream is moved to the new end wherever the batch left it.
                     stream.SetLength(BytesBeforeZip + CentralDirOffset);
+                    stream.Seek(BytesBeforeZip + CentralDirOffset, SeekOrigin.Begin);
                     if (value == null)
                     {
                         value = string.Empty;
@@ -763,6 +764,7 @@ namespace C1.C1Zip
                 // Same rewrite as the Comment setter: the entry data is kept, and a new directory
                 // carrying the changed comment is appended.
                 stream.SetLength(BytesBeforeZip + CentralDirOffset);
+                stream.Seek(BytesBeforeZip + CentralDirOffset, SeekOrigin.Begin);
                 WriteArchive(stream);
             }
             finally
@@ -822,6 +824,8 @@ namespace C1.C1Zip
             {
                 stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
             }
+            try
+            {
             long endPosition = FindEndOfCentralDir(stream);
             stream.Seek(endPosition, SeekOrigin.Begin);
             // Not disposed, because disposing a BinaryReader closes the stream it wraps, and that
@@ -887,6 +891,12 @@ namespace C1.C1Zip
             // Set only after every check has passed.
             ArchivePath = fileName;
             return stream;
+            }
+            catch
+            {
+                stream.Close();
+                throw;
+            }
         }
         internal void ReleaseStream(Stream stream)
         {
