@@ -256,6 +256,8 @@ namespace TELRALOR.EMML.Controls
 			else if(group == 4){ bru.Color = Color.FromArgb(255, 255, 255);}
 			// 円を描画する
 			g.FillPie(bru,cirlceStartingPoint + 2,cirlceStartingPoint + 2,circleSize + 1 + 1,circleSize + 1 + 1,sta,end - sta);
+			bru.Dispose();
+			g.Dispose();
 			// 開始時間 ＜＞ 終了時間
 			if(startHour != endHour)
 			{
