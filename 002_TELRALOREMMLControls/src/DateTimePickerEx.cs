@@ -126,7 +126,8 @@ namespace TELRALOR.EMML.Controls
                 {
                     // In month mode, a value past MaxDate is first passed to the base control as
                     // is. If that throws, the same day one month earlier is used, with the time
-                    // dropped, for example 2010/05/10 becomes 2010/04/10.
+                    // dropped, for example 2010/05/10 becomes 2010/04/10, or MaxDate if that is
+                    // still later.
                     if (value > this.MaxDate && base.CustomFormat == "yyyy年M月")
                     {
                         try
@@ -135,7 +136,8 @@ namespace TELRALOR.EMML.Controls
                         }
                         catch
                         {
-                            base.Value = DateTime.Parse( value.AddMonths(-1).ToString("yyyy/MM/dd") );
+                            DateTime earlier = DateTime.Parse( value.AddMonths(-1).ToString("yyyy/MM/dd") );
+                            base.Value = earlier <= this.MaxDate ? earlier : this.MaxDate;
                         }
                     }
                     else
