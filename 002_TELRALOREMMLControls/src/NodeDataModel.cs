@@ -576,9 +576,9 @@ namespace TELRALOR.EMML.Controls
                 }
                 else
                 {
-                    // The period starts the day after the closing day; an end day of 31, or 28 and
-                    // later in February, would make this constructor throw.
-                    dTime = new DateTime(dateTime.Year, dateTime.Month, endDay + 1);
+                    // The period starts the day after the closing day; a closing day past the end
+                    // of the month is taken as the last day of that month.
+                    dTime = new DateTime(dateTime.Year, dateTime.Month, 1);
 
                     if (RootNode.EndDaySettings.AsThisMonth == true)
                     {
@@ -586,6 +586,7 @@ namespace TELRALOR.EMML.Controls
                         // month, e.g. end day 20 for June starts on 21 May.
                         dTime = dTime.AddMonths(-1);
                     }
+                    dTime = dTime.AddDays(Math.Min(endDay, DateTime.DaysInMonth(dTime.Year, dTime.Month)));
                 }
             }
 
