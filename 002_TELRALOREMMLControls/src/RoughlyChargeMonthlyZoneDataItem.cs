@@ -193,10 +193,14 @@ namespace TELRALOR.EMML.Controls
                         {
                             object value
                                 = ((StyledGridData)data[key]).Value;
-                            // A null Value adds no Y point for that index.
+                            // A null Value adds NaN for that index.
                             if (value != null)
                             {
                                 series[m].Y.Add(value);
+                            }
+                            else
+                            {
+                                series[m].Y.Add(double.NaN);
                             }
                         }
                         catch (System.Exception)
