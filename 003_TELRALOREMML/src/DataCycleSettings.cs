@@ -604,9 +604,9 @@ namespace TELRALOR.EMML
 			// counting DayOfWeek from Sunday as 0. The first adjustment brings a later weekday in
 			// the same week down to within one period.
 			int i = Duration * 7 + WeekDay - (int)dateTime.DayOfWeek;
-			// This compares the hour with the current clock, not with dateTime; it is non-negative
-			// only when the run hour comes after the current hour.
-			int j = Hour - (System.DateTime.Now.TimeOfDay.Hours + 1);
+			// This compares the hour with dateTime; it is non-negative
+			// only when the run hour comes after the reference hour.
+			int j = Hour - (dateTime.TimeOfDay.Hours + 1);
 
 			if(i > Duration * 7)
 				i -= Duration * 7;
@@ -787,11 +787,15 @@ namespace TELRALOR.EMML
 		public override DateTime GetNextDateTime(DateTime dateTime)
 		{
 			// Months are grouped from January: with Duration 3 and May, (5-1)/3*3+1 gives April. A
-			// Day past the month's length, such as 31 in April, throws
-			// ArgumentOutOfRangeException.
-			DateTime nextDateTime = new DateTime(dateTime.Year, (dateTime.Month - 1) / Duration * Duration + 1, Day, Hour, 0, 0);
+			// Day past the month's length, such as 31 in April, falls on the month's last day.
+			int month = (dateTime.Month - 1) / Duration * Duration + 1;
+			DateTime nextDateTime = new DateTime(dateTime.Year, month, Math.Min(Day, DateTime.DaysInMonth(dateTime.Year, month)), Hour, 0, 0);
 
-			if(nextDateTime < dateTime) nextDateTime = nextDateTime.AddMonths(Duration);
+			if(nextDateTime < dateTime)
+			{
+				nextDateTime = nextDateTime.AddMonths(Duration);
+				nextDateTime = new DateTime(nextDateTime.Year, nextDateTime.Month, Math.Min(Day, DateTime.DaysInMonth(nextDateTime.Year, nextDateTime.Month)), Hour, 0, 0);
+			}
 			
 			return nextDateTime;
 		}
