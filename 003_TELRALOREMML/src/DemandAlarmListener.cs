@@ -259,6 +259,8 @@ namespace TELRALOR.EMML
 							NetworkStream stream = new NetworkStream(clientSock);
 
 							CommData packet = new CommData();
+							try
+							{
 							if( packet.Receive(stream) )
 							{
 								// Only a G0 frame with data raises an alarm, and only its first
@@ -275,6 +277,15 @@ namespace TELRALOR.EMML
 								sendPacket.Command = "G1";
 								sendPacket.Data = packet.Data;
 								sendPacket.Send(stream);
+							}
+							}
+							catch(System.IO.IOException)
+							{
+								// 通信が途中で切断された場合はこの接続を破棄して待ち受けを続ける
+							}
+							catch(SocketException)
+							{
+								// リセットされた接続でソケットが直接投げる例外も同じ
 							}
 
 							// End is checked after each connection is handled, so a stop request
