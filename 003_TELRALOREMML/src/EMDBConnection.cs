@@ -30,12 +30,19 @@ namespace TELRALOR.EMML
 			_name = name;
 			_mutex = mutex;
 			// Blocks until the shared write mutex is free, so only one write connection is open at
-			// a time. It is released in both Close and Dispose, so calling both releases it twice
-			// and throws.
+			// a time. It is released once, by whichever of Close or Dispose is called first.
 			if(_mutex != null) _mutex.WaitOne();
 
-			_connection.ConnectionString = String.Format(ConfigurationSettings.AppSettings["ConnectionString"], EMNode.ApplicationDataPath);
-			_connection.Open();
+			try
+			{
+				_connection.ConnectionString = String.Format(ConfigurationSettings.AppSettings["ConnectionString"], EMNode.ApplicationDataPath);
+				_connection.Open();
+			}
+			catch
+			{
+				if(_mutex != null) _mutex.ReleaseMutex();
+				throw;
+			}
 		}
 
 		#region IDbConnection のメンバー
@@ -121,7 +128,7 @@ namespace TELRALOR.EMML
 		/// </summary>
 		public void Close()
 		{
-			if(_mutex != null) _mutex.ReleaseMutex();
+			if(_mutex != null) { _mutex.ReleaseMutex(); _mutex = null; }
 			_connection.Close();
 		}
 
@@ -154,7 +161,7 @@ namespace TELRALOR.EMML
 		/// </summary>
 		public void Dispose()
 		{
-			if(_mutex != null) _mutex.ReleaseMutex();
+			if(_mutex != null) { _mutex.ReleaseMutex(); _mutex = null; }
 			_connection.Dispose();
 		}
 		#endregion
