@@ -2635,6 +2635,10 @@ namespace TELRALOR.EMML {
 				progress.Val=0;
 				progress.Update();
 
+				if(MainWindow.OnDownload){
+					OnError(  new NodeEventArgs( Parent, "設定ロック状態を読み出せませんでした" ) );
+					return false;
+				}
 				EMRootGroup rootg = (EMRootGroup)Root;
 				tcpC = new TcpClient();	//TcpClient
 				tcpC.Connect(System.Net.IPAddress.Parse(Address),rootg.PortSetting.Port);
@@ -2751,7 +2755,9 @@ namespace TELRALOR.EMML {
 				if(netstream_open){ netStream.Close(); netstream_open=false;}
 			}finally{
 				progress.Close();
-				tcpC.Close();
+				if(!MainWindow.OnDownload){
+					tcpC.Close();
+				}
 			}
 			return status;
 		}
@@ -3925,12 +3931,21 @@ namespace TELRALOR.EMML {
 		//休日設定送信
 		public override void SetHolidayData(DateTime from,DateTime to, System.Collections.Hashtable data) {
 
-			// Rows are filled from 12 down in the order the Hashtable enumerates its keys; more
-			// than 13 entries would run past row 0.
+			// Rows are filled from 12 down, latest month first; more than 13 entries would run
+			// past row 0.
 			int cnt = 12;
 			int[,] holiday=new int[13,6];
+			HolidayConfig[] configs=new HolidayConfig[data.Count];
+			DateTime[] months=new DateTime[data.Count];
+			int n=0;
 			foreach(object key in data.Keys) {
-				HolidayConfig holidays = data[key] as HolidayConfig;
+				configs[n]=data[key] as HolidayConfig;
+				months[n]=configs[n].YearMonth;
+				n++;
+			}
+			Array.Sort(months,configs);
+			for(int idx=configs.Length-1;idx>=0;idx--) {
+				HolidayConfig holidays = configs[idx];
 				for(int i=0;i<6;i++){
 					// Holiday slot 0 has values 1 and 2 swapped on the wire; other values and
 					// slots are sent unchanged.
@@ -3947,6 +3962,11 @@ namespace TELRALOR.EMML {
 					}
 				}
 				cnt--;
+			}
+
+			if(MainWindow.OnDownload){
+				OnError(  new NodeEventArgs( Parent, "休日設定を正常に送信できませんでした" ) );
+				return;
 			}
 
 			try{
