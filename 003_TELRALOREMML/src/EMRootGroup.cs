@@ -272,17 +272,19 @@ namespace TELRALOR.EMML
 					da.Fill(ds,"conversion");
 				}
 
-				DataTable t = ds.Tables["conversion"];
+				DataTable t = ds.Tables["conversion"].Clone();
 				// Switches co2 to decimal so edited values keep exact precision. Changing DataType
-				// is allowed here because the table was just filled and no edits have been made
-				// yet.
+				// is allowed here because the cloned table holds no rows yet; the rows are copied
+				// in afterwards.
 				t.Columns["co2"].DataType = typeof (decimal);
+				foreach(DataRow r in ds.Tables["conversion"].Rows)
+					t.ImportRow(r);
 				// Makes time the key, so adding a second row with the same time is rejected in the
 				// DataTable before the setter runs.
 				t.PrimaryKey = new DataColumn[]{t.Columns["time"]};
-				return ds.Tables["conversion"];
+				return t;
 			}
-			// Only Added and Modified rows are written. Deleted rows are left out, and the time of
+			// Added and Modified rows are written and Deleted rows are removed, and the time of
 			// a Modified row serves as the key, so changing a row's time misses the original
 			// database row.
 			set
@@ -292,14 +294,22 @@ namespace TELRALOR.EMML
 					#region DBの更新
 					using(SQLiteCommand cmdi = connection.CreateCommand() as SQLiteCommand)
 					using(SQLiteCommand cmdu = connection.CreateCommand() as SQLiteCommand)
+					using(SQLiteCommand cmdd = connection.CreateCommand() as SQLiteCommand)
 					{
+						cmdd.CommandText = "DELETE FROM conversion WHERE time=?";
+						cmdd.CreateAndAddUnnamedParameters();
 						cmdi.CommandText = "INSERT INTO conversion(time,price,priceA,priceB,priceC,co2) VALUES(?,?,?,?,?,?);";
 						cmdi.CreateAndAddUnnamedParameters();
 						cmdu.CommandText = "UPDATE conversion SET price=?,priceA=?,priceB=?,priceC=?,co2=? WHERE time=?";
 						cmdu.CreateAndAddUnnamedParameters();
 						foreach(DataRow row in value.Rows)
 						{
-							if(row.RowState == DataRowState.Added)
+							if(row.RowState == DataRowState.Deleted)
+							{
+								cmdd.Parameters[0].Value = ((DateTime)row["time", DataRowVersion.Original]).ToString("yyyy-MM-dd HH:mm:ss");
+								cmdd.ExecuteNonQuery();
+							}
+							else if(row.RowState == DataRowState.Added)
 							{
 								// The time is stored as text in this format so that text
 								// comparison against the `time` column matches what the queries
