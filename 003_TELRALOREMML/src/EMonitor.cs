@@ -361,8 +361,8 @@ namespace TELRALOR.EMML
 			
 			//休日リスト作成
 			int num = (this._children.Count + 1);
-			// Room for 30 holiday entries per meter in this subtree; more entries than that would
-			// run past the end of the array.
+			// Starts with room for 30 holiday entries per meter in this subtree; the array grows
+			// when more entries are read.
 			string[] Arrholiday = new string[num * 30];
 			string[] holi;
 
@@ -436,6 +436,7 @@ namespace TELRALOR.EMML
 							if( reader1["hno"].ToString() == "0")
 							{
 								Strholi = this.MonthHoliday( int.Parse(reader1["year"].ToString()),int.Parse(reader1["month"].ToString()),int.Parse(reader1["day"].ToString()) );
+								Arrholiday = GrowHoliday( Arrholiday, icnt + Strholi.Length );
 								for(j =0; j<Strholi.Length; j++)
 								{
 									// Each entry has the form "meter|year/month/day", for example
@@ -444,6 +445,7 @@ namespace TELRALOR.EMML
 									cnt++;
 								}
 							}else{
+								Arrholiday = GrowHoliday( Arrholiday, cnt + 1 );
 								Arrholiday[ cnt ] = reader1["no"].ToString() + "|" + reader1["year"] + "/" + reader1["month"] + "/" + reader1["day"];
                             	cnt ++;
 							}
@@ -498,6 +500,14 @@ namespace TELRALOR.EMML
 			}
 		}
 		
+		private static string[] GrowHoliday( string[] arr, int needed )
+		{
+			if( needed <= arr.Length ) return arr;
+			string[] grown = new string[ Math.Max( needed, arr.Length * 2 ) ];
+			arr.CopyTo( grown, 0 );
+			return grown;
+		}
+
 		private string[] MonthHoliday( int year ,int month ,int day )
 		{
 			DateTime dt = DateTime.Parse( year.ToString() + "/" + month.ToString() + "/01");
