@@ -146,6 +146,7 @@ namespace TELRALOR.EMML
 			set
 			{
 				this._sendTime = value;
+				this.timeSendCheckBox.Checked = value;
 			}
 		}
 
@@ -505,8 +506,8 @@ namespace TELRALOR.EMML
 		}
 
 		/// <summary>
-		/// Pulse constant and width only matter in pulse mode (any index other than 0). Setting the
-		/// width to index 0 raises its change event, which re-runs the pulse-constant check.
+		/// Pulse constant and width only matter in pulse mode (any index other than 0). The width is
+		/// set to index 0 and the pulse-constant check is re-run.
 		/// </summary>
 		private void outComboBox_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
@@ -515,6 +516,7 @@ namespace TELRALOR.EMML
 				this.pulsComboBox.Enabled = true;
 				this.pulsWidthComboBox.Enabled = true;
 				this.pulsWidthComboBox.SelectedIndex = 0;
+				this.pulsWidthComboBox_SelectedIndexChanged(this.pulsWidthComboBox, EventArgs.Empty);
 			}
 			else
 			{
@@ -524,8 +526,7 @@ namespace TELRALOR.EMML
 		}
 
 		/// <summary>
-		/// _sendTime follows the check box. The timeSend setter writes only the field and does not
-		/// change the check box.
+		/// _sendTime follows the check box. The timeSend setter writes the field and the check box.
 		/// </summary>
 		private void timeSendCheckBox_CheckedChanged(object sender, System.EventArgs e)
 		{
