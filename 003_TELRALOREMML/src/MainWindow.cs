@@ -2131,12 +2131,12 @@ namespace TELRALOR.EMML {
 		private void checkCommandMenu_Popup(object sender, System.EventArgs e) {
 			DataViewGrid grid = tabControl1.SelectedTab.Controls[0] as DataViewGrid;
 			EMNode node = grid.CurrentNode as EMNode;
-			basicConfigCommand.Enabled = (node.Type != "G");
+			basicConfigCommand.Enabled = (null != node && node.Type != "G");
 		}
 		private void c1ContextMenu1_Popup(object sender, System.EventArgs e) {
 			DataViewGrid grid = tabControl1.SelectedTab.Controls[0] as DataViewGrid;
 			EMNode node = grid.CurrentNode as EMNode;
-			basicConfigCommand.Enabled = (node.Type != "G");
+			basicConfigCommand.Enabled = (null != node && node.Type != "G");
 		}
 
 		private void chartCommandMenu1_Popup(object sender, System.EventArgs e) {
@@ -2608,7 +2608,13 @@ namespace TELRALOR.EMML {
 			dialog.FontSettings = rootGroup.FontSettings;
 			dialog.PortSetting = rootGroup.PortSetting;
 			if (dialog.ShowDialog() == DialogResult.OK) {
+				rootGroup.ServerSettings = dialog.ServerSettings;
+				rootGroup.EnableFixedChargePage = dialog.EnableFixedChargePage;
+				rootGroup.FontSettings = dialog.FontSettings;
+				rootGroup.PortSetting = dialog.PortSetting;
+				SaveConfigFile();
 				energyGrid.Font = rootGroup.FontSettings.Font;
+				fixedChargeGrid.Font = rootGroup.FontSettings.Font;
 				co2Grid.Font = rootGroup.FontSettings.Font;
 				roughlyChargeGrid.Font = rootGroup.FontSettings.Font;
 				tabControl1.Refresh();
@@ -2630,6 +2636,9 @@ namespace TELRALOR.EMML {
 				// The upload is keyed to the first day of the chosen year and month.
 				DateTime baseTime = new DateTime((int)dialog.SendYear, (int)dialog.SendMonth, 1);
 				DataViewGrid grid = tabControl1.SelectedTab.Controls[0] as DataViewGrid;
+				if (null == grid.CurrentNode) {
+					return;
+				}
 				string message = string.Format("{0} 以下のLAN対応ｅモニターへ確定料金を送信します", grid.CurrentNode.Name);
 				if (MessageBox.Show(this, message, Application.ProductName, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK) {
 					return;
@@ -2669,6 +2678,9 @@ namespace TELRALOR.EMML {
 			if (dialog.ShowDialog() == DialogResult.OK) {
 				DateTime baseTime = new DateTime((int)dialog.SendYear, (int)dialog.SendMonth, 1);
 				DataViewGrid grid = tabControl1.SelectedTab.Controls[0] as DataViewGrid;
+				if (null == grid.CurrentNode) {
+					return;
+				}
 				string message = string.Format("{0} 以下のLAN対応ｅモニターへ送信した確定料金を未公開にします", grid.CurrentNode.Name);
 				if (MessageBox.Show(this, message, Application.ProductName, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK) {
 					return;
