@@ -48,7 +48,7 @@ namespace TELRALOR
 			    
 			    hDevInfo = Win32.SetupDiGetClassDevs(ref WinIoClass_GUID, 0, IntPtr.Zero,
 					Win32.DIGCF_PRESENT | Win32.DIGCF_DEVICEINTERFACE);
-			    if(hDevInfo.ToInt32() == Win32.INVALID_HANDLE_VALUE) 
+			    if(hDevInfo.ToInt64() == Win32.INVALID_HANDLE_VALUE) 
 					{
 						Console.WriteLine("SetupDiGetClassDev() failed. GetLastError() = {0}",
 							Marshal.GetLastWin32Error());
@@ -107,7 +107,7 @@ namespace TELRALOR
 	
                         // The device path string starts right after the 4-byte cbSize field of the
                         // detail data.
-                        IntPtr pDevicePath = (IntPtr)((int)em + Marshal.SizeOf(typeof (Int32)));
+                        IntPtr pDevicePath = IntPtr.Add(em, Marshal.SizeOf(typeof (Int32)));
 						
 						devPath = Marshal.PtrToStringAuto(pDevicePath);
 						Console.WriteLine("DevicePath = " + devPath);
@@ -178,13 +178,13 @@ namespace TELRALOR
 					return false;
 				}
 
-				// Only Windows major version 6 takes this extra step. Later versions go straight
-				// to CM_Request_Device_Eject.
+				// Windows major version 6 and later eject through this step, as the constructor
+				// recorded them. Earlier versions go straight to CM_Request_Device_Eject.
 				if (Win32.VER_PLATFORM_WIN32_NT == (int)os.Platform &&
-					os.Version.Major == 6
+					os.Version.Major >= 6
 					)
 				{
-					IsUsbStorageInVistaEject((int)driveIndex[drive] - 1);
+					return IsUsbStorageInVistaEject((int)driveIndex[drive] - 1);
 				}
 
 				if (Win32.CR_SUCCESS != Win32.CM_Request_Device_Eject(devInfo.devInst, IntPtr.Zero, IntPtr.Zero, 0, 0))
