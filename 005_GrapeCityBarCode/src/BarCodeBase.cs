@@ -99,6 +99,7 @@ namespace GrapeCity.BarCode
 			set
 			{
 				m_Value = value;
+				m_flgCodeConv = false;
 				// Byte arrays are used as the symbol directly and share the caller's array; any
 				// other type is encoded from its string form.
 				if (m_Value.GetType() == typeof(byte[])){
