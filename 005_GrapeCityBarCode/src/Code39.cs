@@ -359,9 +359,8 @@ namespace GrapeCity.BarCode
 			if(m_Symbol == null || m_Symbol.Length == 0)
 				throw new BarCodeException(BarCodeException.EnumErrorCode.NotHaveValue);
 			AdjustSymbolLength();
-			// Cleared so that base.OnCodeConv does not pad or reject the expanded two-byte
-			// sequences against the original length.
-			FixLength = -1;
+			int fixlen = FixLength;
+			string msgval = MessageVal;
 
 			string strMessage = "";
 			// Each byte expands to at most two characters.
@@ -385,9 +384,20 @@ namespace GrapeCity.BarCode
 			Array.Copy(_symbol,m_Symbol,dx);
 			if(Message && MessageVal == "")
 				MessageVal = strMessage;
+			// Cleared so that base.OnCodeConv does not pad or reject the expanded two-byte
+			// sequences against the original length.
+			FixLength = -1;
 			// Base encoding runs on the expanded characters, so its check digit and caption lookup
 			// see the shift pairs.
-			base.OnCodeConv();
+			try
+			{
+				base.OnCodeConv();
+			}
+			finally
+			{
+				FixLength = fixlen;
+				MessageVal = msgval;
+			}
 		}
 	}
 }
