@@ -217,8 +217,8 @@ namespace GrapeCity.BarCode.Options
 			set
 			{
 				this.m_Model = value;
-				// Turning to any model caps a version above 14, the Model 1 maximum.
-				if(this.m_Version>14)
+				// Turning to Model 1 caps a version above 14, the Model 1 maximum.
+				if(this.m_Model == EnumModel.Model1 && this.m_Version>14)
 				{
 					this.m_Version = 14;
 				}
