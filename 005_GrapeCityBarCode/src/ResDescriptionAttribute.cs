@@ -40,9 +40,8 @@ namespace GrapeCity.BarCode
 				}
 
 				string result = m_ResourceManager.GetString(base.Description, CultureInfo.CurrentCulture);   //指定された CultureInfo を使用して、keyword パラメーターで指定された文字列リソースのローカライズ値を、現在の ResourceSet オブジェクトから見つけます。
-				// A missing key gives an empty string rather than null, and the result is cached
-				// into DescriptionValue.
-				return base.DescriptionValue = (result == null ? "" : result);
+				// A missing key gives an empty string rather than null.
+				return (result == null ? "" : result);
 			}
 		}
 	}
