@@ -380,7 +380,7 @@ namespace GrapeCity.BarCode
 							{
 								// A single B character followed by an A-only character uses SHIFT
 								// (98) instead of a latch to code B (100).
-								if ( i + 1 < m_Symbol.Length && IsCodeSetA( m_Symbol[off+1] ) )
+								if ( func1c == 0 && i + 1 < m_Symbol.Length && IsCodeSetA( m_Symbol[off+1] ) )
 								{
 									def = true;
 								}
