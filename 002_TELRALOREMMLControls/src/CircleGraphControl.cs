@@ -361,6 +361,8 @@ namespace TELRALOR.EMML.Controls
 			// Fixed vertical line from near the top to the centre, the hand pointing at hour 0.
 			// Its coordinates are not derived from the 20-pixel offset constant.
 			g.DrawLine(pen,20+circleSize/2+5-2,20+3,20+circleSize/2+5	-2,20+circleSize/2+5-1);
+			pen.Dispose();
+			g.Dispose();
 		}
 		/// <summary>
 		///  表示範囲がのグラフィック情報
@@ -405,6 +407,7 @@ namespace TELRALOR.EMML.Controls
 			Graphics g = args.Graphics;
 			Pen pen = new Pen(Color.Black,3);
 			g.DrawLine(pen,20+circleSize/2+5-2,20+3,20+circleSize/2+5	-2,20+circleSize/2+5-1);
+			pen.Dispose();
 		}
 		#endregion
 
