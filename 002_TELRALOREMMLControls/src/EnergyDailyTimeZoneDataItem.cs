@@ -137,7 +137,9 @@ namespace TELRALOR.EMML.Controls
 						}
 					}
 					catch (System.Exception)
-					{ }
+					{
+						series[i].Y.Add(double.NaN);
+					}
 				}
 			}
 		}
