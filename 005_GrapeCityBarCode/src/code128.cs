@@ -397,7 +397,7 @@ namespace GrapeCity.BarCode
 						case CODE_B:
 							if ( c == CODE_A )
 							{
-								if ( i + 1 < m_Symbol.Length && IsCodeSetB( m_Symbol[off+1] ) )
+								if ( func1c == 0 && i + 1 < m_Symbol.Length && IsCodeSetB( m_Symbol[off+1] ) )
 								{
 									def = true;
 								}
