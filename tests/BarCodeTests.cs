@@ -77,6 +77,20 @@ namespace EMML.Tests
 				Assert.True(TextInk((Bitmap)Make(type, option, value).CreateBitmap(dpi)) > 4 * value.Length, dpi + " dpi");
 		}
 
+		// Binary Code128: one extended character (FNC4 + its low bits) between runs of the other code set
+		// latches to its set, since a SHIFT would cover only the FNC4 and the character would be read in
+		// the wrong set.
+		[Theory]
+		[InlineData("\u0001\u00E1\u0002")]
+		[InlineData("a\u0081b")]
+		public void Code128_BinaryExtendedCharacterBetweenCodeSetsDecodes(string value)
+		{
+			BarCode bc = new BarCode();
+			bc.Type = BarType.Code128;
+			bc.ValueBinary = Array.ConvertAll(value.ToCharArray(), c => (byte)c);
+			Assert.Equal(value, Decode((Bitmap)bc.CreateBitmap(300), BarcodeFormat.CODE_128).Text);
+		}
+
 		// bar-coloured pixels above the evaluation band in the columns that hold no bar at the top: the text
 		static int TextInk(Bitmap bmp)
 		{
