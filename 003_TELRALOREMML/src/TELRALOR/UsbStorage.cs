@@ -204,7 +204,7 @@ namespace TELRALOR
 			private unsafe bool IsUsbStorageInVista (int DeviceIndex)
 			{
 				Guid ClassGuid = new Guid("53f5630d-b6bf-11d0-94f2-00a0c91efb8b" );
-				int PnPHandle = SetupAPI.SetupDiGetClassDevs(ref ClassGuid, null, null, SetupAPI.ClassDevsFlags.DIGCF_PRESENT | SetupAPI.ClassDevsFlags.DIGCF_DEVICEINTERFACE );
+				IntPtr PnPHandle = SetupAPI.SetupDiGetClassDevs(ref ClassGuid, null, null, SetupAPI.ClassDevsFlags.DIGCF_PRESENT | SetupAPI.ClassDevsFlags.DIGCF_DEVICEINTERFACE );
 
 				Console.WriteLine("PnPHandle={0}", PnPHandle );
 
@@ -256,7 +256,7 @@ namespace TELRALOR
 			{
 				Guid ClassGuid = new Guid("53f56307-b6bf-11d0-94f2-00a0c91efb8b" );
 				bool bReturn = false;
-				int PnPHandle = SetupAPI.SetupDiGetClassDevs(ref ClassGuid, null, null, SetupAPI.ClassDevsFlags.DIGCF_PRESENT | SetupAPI.ClassDevsFlags.DIGCF_DEVICEINTERFACE );
+				IntPtr PnPHandle = SetupAPI.SetupDiGetClassDevs(ref ClassGuid, null, null, SetupAPI.ClassDevsFlags.DIGCF_PRESENT | SetupAPI.ClassDevsFlags.DIGCF_DEVICEINTERFACE );
 
 				Console.WriteLine("PnPHandle={0}", PnPHandle );
 
@@ -271,7 +271,7 @@ namespace TELRALOR
 				{
 					int tmp = 0;
 					Native.CM_Get_Parent (ref tmp, DeviceInfoData.DevInst, 0);
-					Native.SP_DEVINFO_DATA ParentData = GetInfo (tmp, (IntPtr)PnPHandle);
+					Native.SP_DEVINFO_DATA ParentData = GetInfo (tmp, PnPHandle);
 
 					// The parent arrives as a Native struct. Its fields are copied one by one
 					// because GetRegistryProperty takes the SetupAPI struct type.
@@ -338,7 +338,7 @@ namespace TELRALOR
 
 			}
 
-			unsafe static String GetRegistryProperty (int PnPHandle, ref SetupAPI.SP_DEVINFO_DATA DeviceInfoData, SetupAPI.RegPropertyType Property)
+			unsafe static String GetRegistryProperty (IntPtr PnPHandle, ref SetupAPI.SP_DEVINFO_DATA DeviceInfoData, SetupAPI.RegPropertyType Property)
 			{
 				int Required = 0;
 				SetupAPI.DATA_BUFFER Data = new SetupAPI.DATA_BUFFER();

@@ -47,13 +47,13 @@ namespace TELRALOR.Usb
         }
 
         [DllImport("setupapi.dll", CharSet = CharSet.Auto)]
-        internal static extern int SetupDiGetClassDevs(ref Guid ClassGuid, string Enumerator, int[] hwndParent, ClassDevsFlags Flags);
+        internal static extern IntPtr SetupDiGetClassDevs(ref Guid ClassGuid, string Enumerator, int[] hwndParent, ClassDevsFlags Flags);
 
         [DllImport("setupapi.dll")]
-        internal static extern int SetupDiEnumDeviceInfo(int DeviceInfoSet, int MemberIndex, ref SP_DEVINFO_DATA DeviceInfoData);
+        internal static extern int SetupDiEnumDeviceInfo(IntPtr DeviceInfoSet, int MemberIndex, ref SP_DEVINFO_DATA DeviceInfoData);
 
         [DllImport("setupapi.dll", CharSet = CharSet.Auto)]
-        internal static extern int SetupDiGetDeviceRegistryProperty(int DeviceInfoSet, ref SP_DEVINFO_DATA DeviceInfoData, RegPropertyType Property, int[] PropertyRegDataType, ref DATA_BUFFER PropertyBuffer, int PropertyBufferSize, ref int RequiredSize);
+        internal static extern int SetupDiGetDeviceRegistryProperty(IntPtr DeviceInfoSet, ref SP_DEVINFO_DATA DeviceInfoData, RegPropertyType Property, int[] PropertyRegDataType, ref DATA_BUFFER PropertyBuffer, int PropertyBufferSize, ref int RequiredSize);
     }
 
     /// <summary>
