@@ -174,6 +174,13 @@ namespace EMML.Tests
 				Assert.Contains("3", message);
 				var log = Program.Get<C1.Win.C1FlexGrid.C1FlexGrid>(Window, "logGrid");
 				Assert.Equal(new object[] { "LAN 1", "127.0.0.1", message }, new[] { log[1, 1], log[1, 3], log[1, 4] });
+				// a unit that resets its connection mid-frame leaves the listener answering the next alarm
+				using (TcpClient dropped = new TcpClient("127.0.0.1", MainWindow._emonitorPort))
+				{
+					dropped.GetStream().Write(new byte[] { 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0x30, 0x30, 0x47, 0x30, 0x00, 0x01, 0x05, 0x73 }, 0, 13);
+					dropped.LingerState = new LingerOption(true, 0);
+				}
+				Assert.Equal(4, Meter.SendAlarm(MainWindow._emonitorPort, 4)[11]);
 			}
 			finally
 			{
