@@ -142,6 +142,19 @@ namespace EMML.Tests
 			}
 		}
 
+		// A monthly cycle on day 31 falls on the last day of a shorter month and on the 31st again in
+		// the month after it; the next run time could not be computed in a shorter month.
+		[Theory]
+		[InlineData("2027-04-10 08:00", "2027-04-30 00:00")]
+		[InlineData("2027-02-28 12:00", "2027-03-31 00:00")]
+		public void MonthlyCycleOnDay31FallsOnTheLastDayOfShorterMonths(string now, string next)
+		{
+			MonthlyDataCycleSettings cycle = new MonthlyDataCycleSettings(1);
+			cycle.Day = 31;
+			cycle.Hour = 0;
+			Assert.Equal(DateTime.Parse(next), cycle.GetNextDateTime(DateTime.Parse(now)));
+		}
+
 		[Fact]
 		public void BasicConfigSentChangesTheUnit()
 		{
