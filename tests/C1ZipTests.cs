@@ -276,6 +276,9 @@ namespace EMML.Tests
             zip.Comment = "batch";
             Assert.Equal(new byte[0], ExtractBytes(zip, "f0.txt"));
             Assert.Equal(File.ReadAllBytes(P("f19.txt")), ExtractBytes(zip, "f19.txt"));
+            // the directory is rewritten after the entry data, wherever an extraction left the stream
+            Assert.Equal(File.ReadAllBytes(P("f5.txt")), ExtractBytes(zip, "f5.txt"));
+            zip.SetEntryComment("f5.txt", "read back");
             zip.CloseBatch();
             Assert.False(File.Exists(temp));
 
@@ -283,6 +286,7 @@ namespace EMML.Tests
             read.Open(zipPath);
             Assert.Equal(20, read.Entries.Count);
             Assert.Equal("batch", read.Comment);
+            Assert.Equal("read back", read.Entries["f5.txt"].WQ);
             AssertUnzipTestPasses(zipPath);
         }
 
