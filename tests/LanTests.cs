@@ -142,6 +142,19 @@ namespace EMML.Tests
 			}
 		}
 
+		// A monthly cycle on day 31 falls on the last day of a shorter month and on the 31st again in
+		// the month after it; the next run time could not be computed in a shorter month.
+		[Theory]
+		[InlineData("2027-04-10 08:00", "2027-04-30 00:00")]
+		[InlineData("2027-02-28 12:00", "2027-03-31 00:00")]
+		public void MonthlyCycleOnDay31FallsOnTheLastDayOfShorterMonths(string now, string next)
+		{
+			MonthlyDataCycleSettings cycle = new MonthlyDataCycleSettings(1);
+			cycle.Day = 31;
+			cycle.Hour = 0;
+			Assert.Equal(DateTime.Parse(next), cycle.GetNextDateTime(DateTime.Parse(now)));
+		}
+
 		[Fact]
 		public void BasicConfigSentChangesTheUnit()
 		{
@@ -174,6 +187,13 @@ namespace EMML.Tests
 				Assert.Contains("3", message);
 				var log = Program.Get<C1.Win.C1FlexGrid.C1FlexGrid>(Window, "logGrid");
 				Assert.Equal(new object[] { "LAN 1", "127.0.0.1", message }, new[] { log[1, 1], log[1, 3], log[1, 4] });
+				// a unit that resets its connection mid-frame leaves the listener answering the next alarm
+				using (TcpClient dropped = new TcpClient("127.0.0.1", MainWindow._emonitorPort))
+				{
+					dropped.GetStream().Write(new byte[] { 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0x30, 0x30, 0x47, 0x30, 0x00, 0x01, 0x05, 0x73 }, 0, 13);
+					dropped.LingerState = new LingerOption(true, 0);
+				}
+				Assert.Equal(4, Meter.SendAlarm(MainWindow._emonitorPort, 4)[11]);
 			}
 			finally
 			{

@@ -256,6 +256,8 @@ namespace TELRALOR.EMML.Controls
 			else if(group == 4){ bru.Color = Color.FromArgb(255, 255, 255);}
 			// 円を描画する
 			g.FillPie(bru,cirlceStartingPoint + 2,cirlceStartingPoint + 2,circleSize + 1 + 1,circleSize + 1 + 1,sta,end - sta);
+			bru.Dispose();
+			g.Dispose();
 			// 開始時間 ＜＞ 終了時間
 			if(startHour != endHour)
 			{
@@ -359,6 +361,8 @@ namespace TELRALOR.EMML.Controls
 			// Fixed vertical line from near the top to the centre, the hand pointing at hour 0.
 			// Its coordinates are not derived from the 20-pixel offset constant.
 			g.DrawLine(pen,20+circleSize/2+5-2,20+3,20+circleSize/2+5	-2,20+circleSize/2+5-1);
+			pen.Dispose();
+			g.Dispose();
 		}
 		/// <summary>
 		///  表示範囲がのグラフィック情報
@@ -403,6 +407,7 @@ namespace TELRALOR.EMML.Controls
 			Graphics g = args.Graphics;
 			Pen pen = new Pen(Color.Black,3);
 			g.DrawLine(pen,20+circleSize/2+5-2,20+3,20+circleSize/2+5	-2,20+circleSize/2+5-1);
+			pen.Dispose();
 		}
 		#endregion
 

@@ -48,7 +48,7 @@ namespace TELRALOR
 			    
 			    hDevInfo = Win32.SetupDiGetClassDevs(ref WinIoClass_GUID, 0, IntPtr.Zero,
 					Win32.DIGCF_PRESENT | Win32.DIGCF_DEVICEINTERFACE);
-			    if(hDevInfo.ToInt32() == Win32.INVALID_HANDLE_VALUE) 
+			    if(hDevInfo.ToInt64() == Win32.INVALID_HANDLE_VALUE) 
 					{
 						Console.WriteLine("SetupDiGetClassDev() failed. GetLastError() = {0}",
 							Marshal.GetLastWin32Error());
@@ -107,7 +107,7 @@ namespace TELRALOR
 	
                         // The device path string starts right after the 4-byte cbSize field of the
                         // detail data.
-                        IntPtr pDevicePath = (IntPtr)((int)em + Marshal.SizeOf(typeof (Int32)));
+                        IntPtr pDevicePath = IntPtr.Add(em, Marshal.SizeOf(typeof (Int32)));
 						
 						devPath = Marshal.PtrToStringAuto(pDevicePath);
 						Console.WriteLine("DevicePath = " + devPath);
@@ -178,13 +178,13 @@ namespace TELRALOR
 					return false;
 				}
 
-				// Only Windows major version 6 takes this extra step. Later versions go straight
-				// to CM_Request_Device_Eject.
+				// Windows major version 6 and later eject through this step, as the constructor
+				// recorded them. Earlier versions go straight to CM_Request_Device_Eject.
 				if (Win32.VER_PLATFORM_WIN32_NT == (int)os.Platform &&
-					os.Version.Major == 6
+					os.Version.Major >= 6
 					)
 				{
-					IsUsbStorageInVistaEject((int)driveIndex[drive] - 1);
+					return IsUsbStorageInVistaEject((int)driveIndex[drive] - 1);
 				}
 
 				if (Win32.CR_SUCCESS != Win32.CM_Request_Device_Eject(devInfo.devInst, IntPtr.Zero, IntPtr.Zero, 0, 0))
@@ -204,7 +204,7 @@ namespace TELRALOR
 			private unsafe bool IsUsbStorageInVista (int DeviceIndex)
 			{
 				Guid ClassGuid = new Guid("53f5630d-b6bf-11d0-94f2-00a0c91efb8b" );
-				int PnPHandle = SetupAPI.SetupDiGetClassDevs(ref ClassGuid, null, null, SetupAPI.ClassDevsFlags.DIGCF_PRESENT | SetupAPI.ClassDevsFlags.DIGCF_DEVICEINTERFACE );
+				IntPtr PnPHandle = SetupAPI.SetupDiGetClassDevs(ref ClassGuid, null, null, SetupAPI.ClassDevsFlags.DIGCF_PRESENT | SetupAPI.ClassDevsFlags.DIGCF_DEVICEINTERFACE );
 
 				Console.WriteLine("PnPHandle={0}", PnPHandle );
 
@@ -256,7 +256,7 @@ namespace TELRALOR
 			{
 				Guid ClassGuid = new Guid("53f56307-b6bf-11d0-94f2-00a0c91efb8b" );
 				bool bReturn = false;
-				int PnPHandle = SetupAPI.SetupDiGetClassDevs(ref ClassGuid, null, null, SetupAPI.ClassDevsFlags.DIGCF_PRESENT | SetupAPI.ClassDevsFlags.DIGCF_DEVICEINTERFACE );
+				IntPtr PnPHandle = SetupAPI.SetupDiGetClassDevs(ref ClassGuid, null, null, SetupAPI.ClassDevsFlags.DIGCF_PRESENT | SetupAPI.ClassDevsFlags.DIGCF_DEVICEINTERFACE );
 
 				Console.WriteLine("PnPHandle={0}", PnPHandle );
 
@@ -271,7 +271,7 @@ namespace TELRALOR
 				{
 					int tmp = 0;
 					Native.CM_Get_Parent (ref tmp, DeviceInfoData.DevInst, 0);
-					Native.SP_DEVINFO_DATA ParentData = GetInfo (tmp, (IntPtr)PnPHandle);
+					Native.SP_DEVINFO_DATA ParentData = GetInfo (tmp, PnPHandle);
 
 					// The parent arrives as a Native struct. Its fields are copied one by one
 					// because GetRegistryProperty takes the SetupAPI struct type.
@@ -338,7 +338,7 @@ namespace TELRALOR
 
 			}
 
-			unsafe static String GetRegistryProperty (int PnPHandle, ref SetupAPI.SP_DEVINFO_DATA DeviceInfoData, SetupAPI.RegPropertyType Property)
+			unsafe static String GetRegistryProperty (IntPtr PnPHandle, ref SetupAPI.SP_DEVINFO_DATA DeviceInfoData, SetupAPI.RegPropertyType Property)
 			{
 				int Required = 0;
 				SetupAPI.DATA_BUFFER Data = new SetupAPI.DATA_BUFFER();
