@@ -226,7 +226,7 @@ namespace EMML.Tests
             C1ZipFile read = new C1ZipFile();
             read.Open(zipPath);
             Assert.Equal("Readings of unit 7", read.Comment);
-            Assert.Equal("first file", read.Entries["a.txt"].WQ);
+            Assert.Equal("first file", read.Entries["a.txt"].Comment);
             int code;
             Assert.Contains("Readings of unit 7", Run("unzip", "-z \"" + zipPath + "\"", _dir, out code));
             AssertUnzipTestPasses(zipPath);
@@ -286,7 +286,7 @@ namespace EMML.Tests
             read.Open(zipPath);
             Assert.Equal(20, read.Entries.Count);
             Assert.Equal("batch", read.Comment);
-            Assert.Equal("read back", read.Entries["f5.txt"].WQ);
+            Assert.Equal("read back", read.Entries["f5.txt"].Comment);
             AssertUnzipTestPasses(zipPath);
         }
 

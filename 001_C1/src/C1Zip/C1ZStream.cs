@@ -331,7 +331,7 @@ namespace C1.C1Zip
         /// Reads and decrypts the 12-byte header; its last byte must match the high byte of the
         /// CRC, or of the DOS time when the entry has a data descriptor (flag bit 3).
         /// </summary>
-        internal bool jg()
+        internal bool CheckHeader()
         {
             byte[] header = new byte[12];
             if (_inner.Read(header, 0, 12) != 12)

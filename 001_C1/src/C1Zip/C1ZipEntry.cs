@@ -36,23 +36,23 @@ namespace C1.C1Zip
         internal short VersionNeeded = 20;
         internal short Flags;
         /// <summary>Compression method: 0 stored, 8 deflate.</summary>
-        internal short WB = 8;
+        internal short Method = 8;
         internal int DosTime;
         internal int Crc;
         internal int CompressedLength;
         internal int UncompressedLength;
-        /// <summary>Name and extra-field lengths of the local header (filled by jr and MoveHeader).</summary>
-        internal short WH;
-        internal short WI;
+        /// <summary>Name and extra-field lengths of the local header (filled by ReadLocalHeader and MoveHeader).</summary>
+        internal short LocalNameLength;
+        internal short LocalExtraLength;
         /// <summary>Entry comment length and text.</summary>
-        internal short WJ;
-        internal string WQ = string.Empty;
+        internal short CommentLength;
+        internal string Comment = string.Empty;
         internal short DiskStart;
         internal short InternalAttributes;
         /// <summary>External attributes; the low 16 bits hold the DOS attributes.</summary>
-        internal int WM;
+        internal int ExternalAttributes;
         /// <summary>Offset of the local header from the archive start.</summary>
-        internal uint WN;
+        internal uint HeaderOffset;
         internal string Name = string.Empty;
         internal byte[] Extra = new byte[0];
 
@@ -90,12 +90,12 @@ namespace C1.C1Zip
         {
             get
             {
-                int dos = WM & 0xFFFF;
+                int dos = ExternalAttributes & 0xFFFF;
                 return dos == 0 ? FileAttributes.Normal : (FileAttributes)dos;
             }
         }
 
-        internal uint HeaderPosition { get { return WN; } set { WN = value; } }
+        internal uint HeaderPosition { get { return HeaderOffset; } set { HeaderOffset = value; } }
         internal int CompressedSize { set { CompressedLength = value; } }
         internal int UncompressedSize { set { UncompressedLength = value; } }
         internal int Checksum { set { Crc = value; } }
@@ -135,14 +135,14 @@ namespace C1.C1Zip
                 attributes = File.GetAttributes(sourcePath);
             }
             Name = name;
-            WM = (int)attributes & 0xFFFF;
+            ExternalAttributes = (int)attributes & 0xFFFF;
             if (date.Year < 1980)
             {
                 date = new DateTime(1980, 1, 1);
             }
             DosTime = ((date.Year - 1980) << 25) | (date.Month << 21) | (date.Day << 16)
                 | (date.Hour << 11) | (date.Minute << 5) | (date.Second / 2);
-            WB = 8;
+            Method = 8;
             Flags = (short)(Owner.Password.Length > 0 ? 1 : 0);
         }
 
@@ -154,7 +154,7 @@ namespace C1.C1Zip
             w.Write(0x04034b50);
             w.Write(VersionNeeded);
             w.Write(Flags);
-            w.Write(WB);
+            w.Write(Method);
             w.Write(DosTime);
             w.Write(Crc);
             w.Write(CompressedLength);
@@ -163,27 +163,27 @@ namespace C1.C1Zip
             w.Write((short)0);
             w.Write(name);
             w.Flush();
-            WH = (short)name.Length;
-            WI = 0;
+            LocalNameLength = (short)name.Length;
+            LocalExtraLength = 0;
         }
 
-        /// <summary>Reads the local header's name and extra lengths into WH and WI.</summary>
-        internal bool jr(Stream stream)
+        /// <summary>Reads the local header's name and extra lengths into LocalNameLength and LocalExtraLength.</summary>
+        internal bool ReadLocalHeader(Stream stream)
         {
-            stream.Position = Owner.BytesBeforeZip + WN;
+            stream.Position = Owner.BytesBeforeZip + HeaderOffset;
             BinaryReader r = new BinaryReader(stream);
             if (r.ReadInt32() != 0x04034b50)
             {
                 return false;
             }
             stream.Position += 22;
-            WH = r.ReadInt16();
-            WI = r.ReadInt16();
+            LocalNameLength = r.ReadInt16();
+            LocalExtraLength = r.ReadInt16();
             return true;
         }
 
         /// <summary>Reads one central directory record at the current position.</summary>
-        internal bool js(Stream stream)
+        internal bool ReadCentralHeader(Stream stream)
         {
             BinaryReader r = new BinaryReader(stream);
             if (r.ReadInt32() != 0x02014b50)
@@ -193,7 +193,7 @@ namespace C1.C1Zip
             VersionMadeBy = r.ReadInt16();
             VersionNeeded = r.ReadInt16();
             Flags = r.ReadInt16();
-            WB = r.ReadInt16();
+            Method = r.ReadInt16();
             DosTime = r.ReadInt32();
             Crc = r.ReadInt32();
             CompressedLength = r.ReadInt32();
@@ -203,26 +203,26 @@ namespace C1.C1Zip
             int commentLength = r.ReadUInt16();
             DiskStart = r.ReadInt16();
             InternalAttributes = r.ReadInt16();
-            WM = r.ReadInt32();
-            WN = r.ReadUInt32();
+            ExternalAttributes = r.ReadInt32();
+            HeaderOffset = r.ReadUInt32();
             Name = NameEncoding.GetString(r.ReadBytes(nameLength));
             Extra = r.ReadBytes(extraLength);
-            WQ = NameEncoding.GetString(r.ReadBytes(commentLength));
-            WJ = (short)WQ.Length;
+            Comment = NameEncoding.GetString(r.ReadBytes(commentLength));
+            CommentLength = (short)Comment.Length;
             return true;
         }
 
         /// <summary>Writes this entry's central directory record and returns its length.</summary>
-        internal int jt(Stream stream)
+        internal int WriteCentralHeader(Stream stream)
         {
             byte[] name = NameEncoding.GetBytes(Name);
-            byte[] comment = NameEncoding.GetBytes(WQ);
+            byte[] comment = NameEncoding.GetBytes(Comment);
             BinaryWriter w = new BinaryWriter(stream);
             w.Write(0x02014b50);
             w.Write(VersionMadeBy);
             w.Write(VersionNeeded);
             w.Write(Flags);
-            w.Write(WB);
+            w.Write(Method);
             w.Write(DosTime);
             w.Write(Crc);
             w.Write(CompressedLength);
@@ -232,8 +232,8 @@ namespace C1.C1Zip
             w.Write((short)comment.Length);
             w.Write(DiskStart);
             w.Write(InternalAttributes);
-            w.Write(WM);
-            w.Write(WN);
+            w.Write(ExternalAttributes);
+            w.Write(HeaderOffset);
             w.Write(name);
             w.Write(Extra);
             w.Write(comment);

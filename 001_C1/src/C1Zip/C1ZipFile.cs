@@ -559,10 +559,10 @@ namespace C1.C1Zip
                 C1ZipEntryCollection entries = Entries;
                 for (int i = index; i < entries.Count; i++)
                 {
-                    // Entries after index have moved down by 'removed' bytes. Their WN values,
+                    // Entries after index have moved down by 'removed' bytes. Their HeaderOffset values,
                     // which RemoveEntryData uses as stream positions, must drop by the same
                     // amount. When the last entry is removed, 'removed' is 0.
-                    entries[i].WN -= (uint)removed;
+                    entries[i].HeaderOffset -= (uint)removed;
                 }
                 // RemoveEntryData leaves the position at the new end of the data, and
                 // WriteCentralDirectory takes that position as the directory offset.
@@ -600,7 +600,7 @@ namespace C1.C1Zip
                         EntryList.RemoveAt(index);
                         for (int i = index; i < entries.Count; i++)
                         {
-                            entries[i].WN -= (uint)removed;
+                            entries[i].HeaderOffset -= (uint)removed;
                         }
                     }
                 }
@@ -624,9 +624,9 @@ namespace C1.C1Zip
                 throw new DirectoryNotFoundException(message);
             }
             C1ZipEntry entry = Entries[index];
-            // 16 is the value of FileAttributes.Directory. When that bit is set in WM, nothing is
+            // 16 is the value of FileAttributes.Directory. When that bit is set in ExternalAttributes, nothing is
             // written.
-            if ((entry.WM & 16) != 0)
+            if ((entry.ExternalAttributes & 16) != 0)
             {
                 return;
             }
@@ -759,8 +759,8 @@ namespace C1.C1Zip
                     message = string.Format(message, entryName);
                     throw new IndexOutOfRangeException(message);
                 }
-                entry.WQ = comment;
-                entry.WJ = (short)comment.Length;
+                entry.Comment = comment;
+                entry.CommentLength = (short)comment.Length;
                 // Same rewrite as the Comment setter: the entry data is kept, and a new directory
                 // carrying the changed comment is appended.
                 stream.SetLength(BytesBeforeZip + CentralDirOffset);
@@ -990,10 +990,10 @@ namespace C1.C1Zip
                 // A shared read-only open that does not read the directory; during a batch this is
                 // the batch stream.
                 stream = OpenZipStream(FileName, true, false);
-                entry.jr(stream);
-                // Skips the 30-byte fixed part of the local file header plus WH and WI bytes.
-                // Example: WN 1000, WH 10 and WI 0 put the data at 1040.
-                stream.Position = BytesBeforeZip + entry.WN + 30 + entry.WH + entry.WI;
+                entry.ReadLocalHeader(stream);
+                // Skips the 30-byte fixed part of the local file header plus LocalNameLength and LocalExtraLength bytes.
+                // Example: HeaderOffset 1000, LocalNameLength 10 and LocalExtraLength 0 put the data at 1040.
+                stream.Position = BytesBeforeZip + entry.HeaderOffset + 30 + entry.LocalNameLength + entry.LocalExtraLength;
                 if (entry.IsEncrypted)
                 {
                     string message;
@@ -1003,7 +1003,7 @@ namespace C1.C1Zip
                         throw new FileLoadException(message);
                     }
                     DecryptStream decryptor = new DecryptStream(entry, stream);
-                    if (!decryptor.jg())
+                    if (!decryptor.CheckHeader())
                     {
                         message = ResourceText.gk("Invalid password: can't decrypt data.");
                         throw new FileLoadException(message);
@@ -1011,11 +1011,11 @@ namespace C1.C1Zip
                     // The first 12 bytes of encrypted data are the ZIP encryption header, so the
                     // compressed payload is 12 bytes shorter.
                     int size = entry.SizeCompressed - 12;
-                    reader = new C1ZStreamReader(decryptor, true, size, (int)entry.WB);
+                    reader = new C1ZStreamReader(decryptor, true, size, (int)entry.Method);
                 }
                 else
                 {
-                    reader = new C1ZStreamReader(stream, true, entry.SizeCompressed, (int)entry.WB);
+                    reader = new C1ZStreamReader(stream, true, entry.SizeCompressed, (int)entry.Method);
                 }
             }
             catch (System.Exception ex)
@@ -1047,7 +1047,7 @@ namespace C1.C1Zip
             for (int i = 0; i < TotalEntries; i++)
             {
                 C1ZipEntry entry = new C1ZipEntry(this);
-                if (!entry.js(stream))
+                if (!entry.ReadCentralHeader(stream))
                 {
                     string message = ResourceText.gk("Zip file is corrupted (wrong entry headers).");
                     throw new FileLoadException(message, FileName);
@@ -1069,7 +1069,7 @@ namespace C1.C1Zip
                 return;
             for (int i = 0; i < entries.Count; i++)
             {
-                CentralDirSize += (uint)entries[i].jt(stream);
+                CentralDirSize += (uint)entries[i].WriteCentralHeader(stream);
             }
         }
         private void WriteEndOfCentralDir(Stream stream)
@@ -1097,12 +1097,12 @@ namespace C1.C1Zip
             // offsets change and 0 is returned.
             if (index == entries.Count - 1)
             {
-                long end = entries[index].WN + BytesBeforeZip;
+                long end = entries[index].HeaderOffset + BytesBeforeZip;
                 stream.SetLength(end);
                 return 0;
             }
-            long start = entries[index].WN + BytesBeforeZip;
-            long next = entries[index + 1].WN + BytesBeforeZip;
+            long start = entries[index].HeaderOffset + BytesBeforeZip;
+            long next = entries[index + 1].HeaderOffset + BytesBeforeZip;
             // Everything after the removed entry is copied down over it. Example: with entries at
             // 0, 100 and 250 in 400 bytes of data, removing the middle one copies bytes 250..399
             // to 100..249, truncates to 250 and returns 150.
