@@ -20,7 +20,7 @@ namespace C1.C1Zip
     /// </summary>
     internal static class ResourceText
     {
-        internal static string gk(string key)
+        internal static string GetString(string key)
         {
             return key;
         }

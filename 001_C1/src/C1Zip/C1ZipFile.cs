@@ -620,7 +620,7 @@ namespace C1.C1Zip
             // name gives an empty folder, which means the current directory.
             if (folder.Length > 0 && !Directory.Exists(folder))
             {
-                message = ResourceText.gk("Invalid destination folder: ") + folder;
+                message = ResourceText.GetString("Invalid destination folder: ") + folder;
                 throw new DirectoryNotFoundException(message);
             }
             C1ZipEntry entry = Entries[index];
@@ -657,17 +657,17 @@ namespace C1.C1Zip
                 // before writing anything, and the existing file is kept.
                 if (readOnly && !OverwriteReadOnly)
                 {
-                    error = ResourceText.gk("Cannot overwrite read-only file.");
+                    error = ResourceText.GetString("Cannot overwrite read-only file.");
                     throw new UnauthorizedAccessException(error);
                 }
                 if (hidden && !OverwriteHidden)
                 {
-                    error = ResourceText.gk("Cannot overwrite hidden file.");
+                    error = ResourceText.GetString("Cannot overwrite hidden file.");
                     throw new UnauthorizedAccessException(error);
                 }
                 if (system && !OverwriteSystem)
                 {
-                    error = ResourceText.gk("Cannot overwrite system file.");
+                    error = ResourceText.GetString("Cannot overwrite system file.");
                     throw new UnauthorizedAccessException(error);
                 }
                 if (readOnly)
@@ -755,7 +755,7 @@ namespace C1.C1Zip
                 C1ZipEntry entry = Entries[entryName];
                 if (entry == null)
                 {
-                    string message = ResourceText.gk("Cannot find entry '{0}'.");
+                    string message = ResourceText.GetString("Cannot find entry '{0}'.");
                     message = string.Format(message, entryName);
                     throw new IndexOutOfRangeException(message);
                 }
@@ -834,7 +834,7 @@ namespace C1.C1Zip
             byte[] signature = reader.ReadBytes(EndOfCentralDirSignature.Length);
             if (signature.Length != EndOfCentralDirSignature.Length || !MatchSignature(signature, EndOfCentralDirSignature, 0))
             {
-                string message = ResourceText.gk("This is not a Zip file (wrong signature).");
+                string message = ResourceText.GetString("This is not a Zip file (wrong signature).");
                 throw new FileLoadException(message, FileName);
             }
             // The end-record fields follow the signature in this order, little-endian, matching
@@ -856,7 +856,7 @@ namespace C1.C1Zip
                 byte[] commentBytes = reader.ReadBytes(CommentLength);
                 if (commentBytes.Length != CommentLength)
                 {
-                    error = ResourceText.gk("Zip file is corrupted (wrong comment size).");
+                    error = ResourceText.GetString("Zip file is corrupted (wrong comment size).");
                     throw new FileLoadException(error, FileName);
                 }
                 ArchiveComment = encoding.GetString(commentBytes);
@@ -865,14 +865,14 @@ namespace C1.C1Zip
             // must be on this disk.
             if (DiskNumber != 0 || CentralDirDisk != 0 || EntriesOnDisk != TotalEntries)
             {
-                error = ResourceText.gk("Disk spanning not supported.");
+                error = ResourceText.GetString("Disk spanning not supported.");
                 throw new NotSupportedException(error);
             }
             // The fixed part of a ZIP central directory file header is 46 bytes, so N entries need
             // at least 46 * N bytes.
             if (CentralDirSize < TotalEntries * 46)
             {
-                error = ResourceText.gk("Zip file is corrupted (wrong header size).");
+                error = ResourceText.GetString("Zip file is corrupted (wrong header size).");
                 throw new FileLoadException(error, FileName);
             }
             // Compares where the directory should end with where the end record actually is.
@@ -881,7 +881,7 @@ namespace C1.C1Zip
             BytesBeforeZip = (int)(endPosition - CentralDirSize - CentralDirOffset);
             if (BytesBeforeZip != 0)
             {
-                error = ResourceText.gk("Zip file format unrecognized (bytesBeforeZip != 0).");
+                error = ResourceText.GetString("Zip file format unrecognized (bytesBeforeZip != 0).");
                 throw new FileLoadException(error, FileName);
             }
             if (readEntries)
@@ -999,13 +999,13 @@ namespace C1.C1Zip
                     string message;
                     if (ArchivePassword == null || ArchivePassword.Length == 0)
                     {
-                        message = ResourceText.gk("Password not set: can't decrypt data.");
+                        message = ResourceText.GetString("Password not set: can't decrypt data.");
                         throw new FileLoadException(message);
                     }
                     DecryptStream decryptor = new DecryptStream(entry, stream);
                     if (!decryptor.CheckHeader())
                     {
-                        message = ResourceText.gk("Invalid password: can't decrypt data.");
+                        message = ResourceText.GetString("Invalid password: can't decrypt data.");
                         throw new FileLoadException(message);
                     }
                     // The first 12 bytes of encrypted data are the ZIP encryption header, so the
@@ -1027,7 +1027,7 @@ namespace C1.C1Zip
                 {
                     reader.Close();
                 }
-                string error = ResourceText.gk("Error extracting entry from Zip file.");
+                string error = ResourceText.GetString("Error extracting entry from Zip file.");
                 throw new FileLoadException(error, entry.FileName, ex);
             }
 
@@ -1049,7 +1049,7 @@ namespace C1.C1Zip
                 C1ZipEntry entry = new C1ZipEntry(this);
                 if (!entry.ReadCentralHeader(stream))
                 {
-                    string message = ResourceText.gk("Zip file is corrupted (wrong entry headers).");
+                    string message = ResourceText.GetString("Zip file is corrupted (wrong entry headers).");
                     throw new FileLoadException(message, FileName);
                 }
                 EntryList.Add(entry);
@@ -1134,7 +1134,7 @@ namespace C1.C1Zip
             if (total != copied)
             {
                 string message;
-                message = ResourceText.gk("Error writing data to Zip file (file may be corrupted).");
+                message = ResourceText.GetString("Error writing data to Zip file (file may be corrupted).");
                 throw new IOException(message);
             }
             uint removed = (uint)(next - start);
@@ -1171,7 +1171,7 @@ namespace C1.C1Zip
                 if (read != count)
                 {
                     string error;
-                    error = ResourceText.gk("Error reading data from Zip file (file may be corrupted).");
+                    error = ResourceText.GetString("Error reading data from Zip file (file may be corrupted).");
                     throw new IOException(error);
                 }
                 // Each chunk is searched from its end toward its start, so the match nearest the
@@ -1191,7 +1191,7 @@ namespace C1.C1Zip
                 start += count - 3;
             }
             string message;
-            message = ResourceText.gk("Central dir not found.");
+            message = ResourceText.GetString("Central dir not found.");
             throw new FileLoadException(message);
         }
     }
