@@ -18,7 +18,7 @@ using ZXing.Common;
 namespace EMML.Tests
 {
 	/// <summary>
-	/// The barcode library (005): each symbology rendered through BarCode and decoded again,
+	/// The barcode library (GrapeCityBarCode): each symbology rendered through BarCode and decoded again,
 	/// error texts, the evaluation band (the licence stand-in refuses) and the Windows control.
 	/// </summary>
 	public class BarCodeTests
@@ -254,13 +254,13 @@ namespace EMML.Tests
 			Assert.Contains("+", plusSrc);
 
 			// the example host serves its page (examples/BarCodeWebHost/Default.aspx) at / and
-			// 005_GrapeCityBarCode/web/_BarCode.aspx through System.Web
+			// GrapeCityBarCode/web/_BarCode.aspx through System.Web
 			string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
 			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 			free.Start();
 			int port = ((IPEndPoint)free.LocalEndpoint).Port;
 			free.Stop();
-			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(root, "examples/BarCodeWebHost/bin/Debug/net48/BarCodeWebHost.exe") + "\" \"" + Path.Combine(root, "005_GrapeCityBarCode/web") + "\" " + port);
+			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(root, "examples/BarCodeWebHost/bin/Debug/net48/BarCodeWebHost.exe") + "\" \"" + Path.Combine(root, "GrapeCityBarCode/web") + "\" " + port);
 			psi.UseShellExecute = false;
 			psi.RedirectStandardOutput = true;
 			using (Process host = Process.Start(psi))

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace EMML.Tests.Controls
 {
-    /// <summary>Test-only node: EMNodeBase is abstract and 003's EMNode needs SQLite.</summary>
+    /// <summary>Test-only node: EMNodeBase is abstract and TELRALOREMML's EMNode needs SQLite.</summary>
     public abstract class TestNode : EMNodeBase
     {
         private readonly DateTime _last;
@@ -246,7 +246,7 @@ namespace EMML.Tests.Controls
         }
 
         // J1: values land under their period; styled values take their style (blue unopened, "*" apportioned);
-        // the demand table reads the peak and its time under the field names 003 writes them with.
+        // the demand table reads the peak and its time under the field names TELRALOREMML writes them with.
         [Fact]
         public void GridShowsValuesUnderTheirPeriods()
         {

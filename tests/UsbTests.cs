@@ -294,7 +294,7 @@ namespace EMML.Tests
 			Assert.Equal(monthlyRows, Rows(Path.Combine(data, "D-call" + today + ".db3"), "monthly", no));
 		}
 
-		// The schema's rules (003's App.config), through the program's calls: a removed unit takes
+		// The schema's rules (TELRALOREMML's App.config), through the program's calls: a removed unit takes
 		// its rows in every table along, the others keep theirs.
 		[Fact]
 		public void RemovedUnitTakesItsRowsAlong()

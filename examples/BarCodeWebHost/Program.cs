@@ -5,7 +5,7 @@ using System.Threading;
 using System.Web;
 using System.Web.Hosting;
 
-// Usage: BarCodeWebHost <site folder, e.g. 005_GrapeCityBarCode/web> [port, default 8080]
+// Usage: BarCodeWebHost <site folder, e.g. GrapeCityBarCode/web> [port, default 8080]
 // Does the web server's part where xsp4 does not start: copies the site and this example's page
 // (Default.aspx) to a temporary folder with this program's assemblies (GrapeCityBarCode.dll ...)
 // in bin/, starts ASP.NET there and answers http://127.0.0.1:port/ (the page) and the control's

@@ -1,4 +1,4 @@
-// Stand-in for the licence server behind the barcode library (005_GrapeCityBarCode):
+// Stand-in for the licence server behind the barcode library (GrapeCityBarCode):
 // the licence providers garretra.saLicenseProvider and syrarexLicense.syrarexBarCodeLicenseProvider,
 // which asked the activation service for the licence info. This stand-in always refuses:
 // it grants no licence, so LicenseManager.Validate raises a LicenseException and the
