@@ -6,7 +6,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
-using System.Web;
 using System.Web.UI;
 using System.Windows.Forms;
 using GrapeCity.BarCode;
@@ -235,7 +234,7 @@ namespace EMML.Tests
 		static string ImageSrc(string s)
 		{
 			int i = s.IndexOf("src=\"") + 5;
-			return HttpUtility.HtmlDecode(s.Substring(i, s.IndexOf('"', i) - i));
+			return WebUtility.HtmlDecode(s.Substring(i, s.IndexOf('"', i) - i));
 		}
 
 		[Fact]
