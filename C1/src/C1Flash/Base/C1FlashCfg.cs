@@ -671,7 +671,7 @@ namespace C1.C1Flash.Base
                 // The offset counts from the start of the offset field itself, so its own 2 bytes are
                 // added to the size of the button records.
                 uint nActionOffset = btnRecords.Size + 2; // 2 = size of "action offset"
-                defStream.WriteWord((uint)nActionOffset);
+                defStream.WriteWord(nActionOffset);
                 defStream.Append(btnRecords);
                 // The condition actions follow the button records.
                 defStream.Append(btn2Action);
