@@ -487,12 +487,11 @@ public class EMUsb : EMonitor
                 if (line.Length == 0) break;
 
                 string[] items = line.Split(',');
-                // A "-" value means no reading and is skipped. Such a row still does not set the
-                // remembered date.
-                if (items[2].Trim() == "-") continue;
                 // The date is written only on the first row of each day, and later rows leave it
                 // blank, so the last date seen is carried forward to them.
                 if (items[0].Trim().Length != 0) empty = items[0];
+                // A "-" value means no reading and is skipped, after its date is remembered.
+                if (items[2].Trim() == "-") continue;
 
                 // "00" is appended to the time field to complete it before parsing. The result is
                 // only correct if the file gives the time without minutes and ends with ':'.
