@@ -384,7 +384,7 @@ namespace TELRALOR
 				uint len = 256;
 
 				// get parent
-				cr = Win32.CM_Get_Parent(ref devInfoDataParent, devInfoData.DevInst, 0);
+				cr = Win32.CM_Get_Parent(ref devInfoDataParent, (IntPtr)devInfoData.DevInst, 0);
 				if (cr != Win32.CR_SUCCESS)
 				{
 					Console.WriteLine("isUsbStorage(): CM_Get_Parent() failed. cr = 0x{0:X}", cr);

@@ -144,7 +144,7 @@ namespace TELRALOR.Usb
         {
             internal Int32 cbSize = Marshal.SizeOf(typeof(SP_DEVINFO_DATA));
             internal Guid ClassGuid = Guid.Empty;
-            internal IntPtr DevInst = IntPtr.Zero;
+            internal Int32 DevInst = 0;
             internal IntPtr Reserved = IntPtr.Zero;
         }
     }
