@@ -150,6 +150,26 @@ namespace EMML.Tests
 			Assert.Equal(2, root.Children.Count);
 		}
 
+		// A day whose first hour has no reading ("-") still gives its date to the rows after it.
+		[Fact]
+		public void HoursAfterADayStartWithoutReadingKeepTheirDate()
+		{
+			EMRootGroup root = NewRoot();
+			Import(root, CopySample(91, 92, t => t.Replace("2026/11/02,0:,1.02", "2026/11/02,0:,-")), true);
+			Hashtable hourly = Unit(root, 91).GetEnergyHourlyData(Nov1, new DateTime(2026, 11, 2, 23, 0, 0));
+			Assert.Equal(1.11m, hourly[Nov1.AddHours(1)]);
+			Assert.Equal(1.12m, hourly[Nov1.AddHours(25)]);
+			Assert.Null(hourly[Nov1.AddHours(24)]);
+		}
+
+		// The search for USB-memory drives hands this class to SetupAPI, which checks cbSize against
+		// its native size (DevInst is a DWORD).
+		[Fact]
+		public void DeviceInfoDataHasSetupApisSize()
+		{
+			Assert.Equal(IntPtr.Size == 8 ? 32 : 28, new TELRALOR.Usb.Win32.SP_DEVINFO_DATA().cbSize);
+		}
+
 		[Fact]
 		public void BadFilesAreListedAndLeaveNoDataWhileGoodFilesAreImported()
 		{
