@@ -98,10 +98,10 @@ namespace C1.C1Zip
                 _zipFile.EntryList.Add(newEntry);
                 // The new local header goes where the central directory used to start; the old
                 // directory is cut off by SetLength and rewritten at the end.
-                newEntry.HeaderPosition = (uint)(_zipFile.BytesBeforeZip + (long)_zipFile.CentralDirOffset);
+                newEntry.HeaderPosition = _zipFile.CentralDirOffset;
 	            
-                stream.SetLength(newEntry.HeaderPosition);
-                stream.Position = newEntry.HeaderPosition;
+                stream.SetLength(_zipFile.BytesBeforeZip + newEntry.HeaderPosition);
+                stream.Position = _zipFile.BytesBeforeZip + newEntry.HeaderPosition;
 	            
                 // The header is written once here to reserve its space; sizes and checksum are
                 // unknown until the data has been copied.
@@ -136,12 +136,12 @@ namespace C1.C1Zip
 
                 // Rewrites the header in place, now holding the real sizes and checksum; its
                 // length must match the first write.
-                stream.Position = newEntry.HeaderPosition;
+                stream.Position = _zipFile.BytesBeforeZip + newEntry.HeaderPosition;
                 newEntry.MoveHeader(stream);
 	            
                 stream.Position = stream.Length;
                 // The central directory starts right after the last entry's data.
-                _zipFile.CentralDirOffset = (uint)stream.Position;
+                _zipFile.CentralDirOffset = (uint)(stream.Position - _zipFile.BytesBeforeZip);
 
                 _zipFile.WriteArchive(stream);
             }
