@@ -685,12 +685,12 @@ namespace C1.Win
 
 		public static bool WriteError(string sourceKeyName, string message)
 		{
-			return WriteEventLog(sourceKeyName, message, EventLogEntryType.Information, false);
+			return WriteEventLog(sourceKeyName, message, EventLogEntryType.Error, false);
 		}
 
 		public static bool WriteInformation(string sourceKeyName, string message)
 		{
-			return WriteEventLog(sourceKeyName, message, EventLogEntryType.Error, false);
+			return WriteEventLog(sourceKeyName, message, EventLogEntryType.Information, false);
 		}
 
 		public static bool WriteWarning(string sourceKeyName, string message)
