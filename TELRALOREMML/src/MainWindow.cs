@@ -300,6 +300,8 @@ namespace TELRALOR.EMML {
 			if (! rootGroup.EnableFixedChargePage) {
 				// Once removed, the fixed charge page is left out of every loop over TabPages.
 				tabControl1.TabPages.Remove(fixedChargeTabPage);
+			} else {
+				fixedChargeGrid.DataViewItem = new FixedChargeViewItem(rootGroup);
 			}
 			tabControl1.SelectedTab = energyTabPage;
 
